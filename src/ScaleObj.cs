@@ -35,7 +35,7 @@ public class ScaleObj : MonoBehaviour
                 // 3D model.
                 if (Input.GetTouch(0).phase == TouchPhase.Moved && _manageAr.lockCam)
                 {
-                    if (_manageAr.Target.GetComponent<DefaultTrackableEventHandler>().modelar == DefaultTrackableEventHandler.ARModel.Model3D)
+                    if (_manageAr.Target.GetComponent<DefaultTrackableEventHandler>().modelar == DefaultTrackableEventHandler.ModleAR.Paint3D)
                     {
                         Vector2 dPos = Input.GetTouch(0).deltaPosition;
                         // Drag moves the model on its local x and z axes; a 10-pixel drag moves it

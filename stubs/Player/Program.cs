@@ -1,0 +1,196 @@
+// Stand-in for the Unity player on the phone: loads scene 0, runs the frames and turns typed
+// commands into what a user's finger does (click, type, key escape, pull, a page seen or lost by
+// the camera), and prints what the screen shows. Tests drive the app through the same commands.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using TMPro;
+using RTLTMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using Vuforia;
+using Object = UnityEngine.Object;
+
+public static class Player
+{
+    /// <summary>Frames keep to real time when set, as on a phone; tests run them as fast as they go.</summary>
+    public static bool RealTime;
+
+    public static void Start(string dataPath)
+    {
+        Host.Reset();
+        Application.persistentDataPath = dataPath;
+        Application.quitRequested = false;
+        Scenes.Register();
+        Host.LoadScene(0);
+    }
+
+    public static void Frame()
+    {
+        var watch = Stopwatch.StartNew();
+        Host.Step();
+        if (RealTime) Thread.Sleep(Math.Max(0, (int)(Host.FrameTime * 1000 - watch.ElapsedMilliseconds)));
+        else if (UnityWebRequest.Pending > 0) Thread.Sleep(1);
+    }
+
+    public static void Wait(float seconds)
+    {
+        for (float end = Time.time + seconds; Time.time < end - 1e-4f && !Application.quitRequested;) Frame();
+    }
+
+    /// <summary>After a command: frames until no web request is pending and a second has passed.</summary>
+    public static void Settle()
+    {
+        var real = Stopwatch.StartNew();
+        Wait(1);
+        while (UnityWebRequest.Pending > 0 && real.Elapsed.TotalSeconds < 30 && !Application.quitRequested) Frame();
+    }
+
+    /// <summary>Frames until the condition holds, for at most the given real seconds.</summary>
+    public static bool Until(Func<bool> condition, float seconds = 20)
+    {
+        var real = Stopwatch.StartNew();
+        while (!condition() && real.Elapsed.TotalSeconds < seconds) Frame();
+        return condition();
+    }
+
+    /// <summary>The active object of that name, or of that path's last names ("Parent/Child").</summary>
+    public static GameObject Find(string path)
+    {
+        var names = path.Split('/');
+        return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g =>
+        {
+            var t = g.transform;
+            for (int i = names.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.name != names[i]) return false;
+            return true;
+        });
+    }
+
+    static GameObject Get(string name) => Find(name) ?? throw new ArgumentException("nothing named " + name + " on screen");
+
+    public static void Click(string name)
+    {
+        var g = Get(name);
+        if (g.GetComponent<Button>() is Button b) { if (b.interactable) b.onClick.Invoke(); }
+        else if (g.GetComponent<Toggle>() is Toggle t) { if (t.interactable) t.isOn = !t.isOn; }
+        else Host.Tap(g);
+    }
+
+    public static void Type(string name, string text)
+    {
+        var g = Get(name);
+        if (g.GetComponent<Slider>() is Slider s)
+        {
+            g.GetComponent<EventTrigger>()?.beginDrag.Invoke();
+            s.value = float.Parse(text);
+            g.GetComponent<EventTrigger>()?.endDrag.Invoke();
+        }
+        else g.GetComponent<TMP_InputField>().text = text;
+    }
+
+    public static void Key(KeyCode key)
+    {
+        Input.Press(key);
+        Frame();
+        Input.Release(key);
+    }
+
+    /// <summary>A finger drags the menu's list this far below its top and lets go; the list springs back.</summary>
+    public static void Pull(float distance)
+    {
+        var content = Get("Scroll").GetComponent<ScrollRect>().content;
+        Input.Press(KeyCode.Mouse0);
+        for (int i = 1; i <= 5; i++)
+        {
+            content.anchoredPosition = new Vector2(content.anchoredPosition.x, -distance * i / 5);
+            Frame();
+        }
+        Input.Release(KeyCode.Mouse0);
+        Frame();
+        content.anchoredPosition = new Vector2(content.anchoredPosition.x, 0);
+    }
+
+    public static void Track(string page, bool seen) =>
+        (Object.FindObjectsOfType<TrackableBehaviour>().FirstOrDefault(t => t.TrackableName == page)
+         ?? throw new ArgumentException("no page " + page)).SetStatus(seen ? TrackableBehaviour.Status.TRACKED : TrackableBehaviour.Status.NO_POSE);
+
+    /// <summary>The active texts, buttons, toggles, sliders and images, one a line, indented by depth.</summary>
+    public static string Show()
+    {
+        var sb = new StringBuilder("-- scene " + Host.activeScene + " --\n");
+        void Walk(Transform t, int depth)
+        {
+            if (!t.gameObject.activeSelf) return;
+            string pad = new string(' ', depth * 2), line = null;
+            var g = t.gameObject;
+            if (g.GetComponent<EasyTween>() != null) line = "<" + g.name + ">";
+            if (g.GetComponent<Button>() != null) line = "[" + g.name + "]";
+            if (g.GetComponent<Toggle>() is Toggle tg) line = (tg.isOn ? "[x] " : "[ ] ") + g.name;
+            if (g.GetComponent<Slider>() is Slider s) line = g.name + ": " + s.value.ToString("0.0") + "/" + s.maxValue.ToString("0.0");
+            if (g.GetComponent<TMP_InputField>() is TMP_InputField f) line = g.name + ": [" + f.text + "]";
+            if (g.GetComponent<RTLTextMeshPro>() is RTLTextMeshPro r && r.text != "") line = (line == null ? "" : line + " ") + g.name + ": " + r.text;
+            if (g.GetComponent<Image>() is Image im && im.fillAmount < 1) line = g.name + ": " + Mathf.RoundToInt(im.fillAmount * 100) + "%";
+            if (g.GetComponent<RawImage>() is RawImage ri && ri.texture != null) line = (line ?? g.name) + " (image " + ri.texture.width + "x" + ri.texture.height + ")";
+            if (g.GetComponent<TrackableBehaviour>() is TrackableBehaviour tb) line = "page " + tb.TrackableName + ": " + tb.CurrentStatus;
+            if (line != null) sb.Append(pad).Append(line).Append('\n');
+            foreach (Transform c in t) Walk(c, line == null ? depth : depth + 1);
+        }
+        foreach (var root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) Walk(root, 0);
+        return sb.ToString();
+    }
+
+    /// <summary>Runs one typed command; false once the app has quit.</summary>
+    public static bool Command(string line)
+    {
+        var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) return true;
+        var scene = Host.activeScene;
+        try
+        {
+            switch (parts[0])
+            {
+                case "click": Click(line.Trim().Substring(6)); break;
+                case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
+                case "key": Key(KeyCode.Escape); break;
+                case "pull": Pull(float.Parse(parts[1])); break;
+                case "track": Track(parts[1], true); break;
+                case "lose": Track(parts[1], false); break;
+                case "wait": Wait(float.Parse(parts[1])); break;
+                case "show": Console.Write(Show()); return true;
+                case "quit": return false;
+                default: Console.WriteLine("commands: click NAME, type NAME TEXT, key escape, pull DISTANCE, track PAGE, lose PAGE, wait SECONDS, show, quit"); return true;
+            }
+        }
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+        {
+            Console.WriteLine(e.Message);
+        }
+        Settle();
+        if (Host.activeScene != scene) Console.Write(Show());
+        return !Application.quitRequested;
+    }
+
+    static void Main(string[] args)
+    {
+        Console.OutputEncoding = Encoding.UTF8;
+        RealTime = true;
+        Screen.width = 360;
+        Screen.height = 640;
+        Application.version = "1.0";
+        var data = args.FirstOrDefault() ?? Environment.GetEnvironmentVariable("BOOKS_DATA")
+                   ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ar-books");
+        Start(data);
+        Console.Write(Show());
+        Until(() => Host.activeScene != "0", 5);
+        Settle();
+        Console.Write(Show());
+        for (string line; (line = Console.ReadLine()) != null;)
+            if (!Command(line)) break;
+    }
+}
