@@ -116,6 +116,7 @@ public class DownloadManager : MonoBehaviour
             newBarPnl = Instantiate(dlBarPnl, dlList);
             newBarPnl.name = book.ToString();
             downloadQueue.Add(book);
+            SetColorDlBar();
         }
         else
         {

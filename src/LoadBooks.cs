@@ -142,7 +142,7 @@ public class LoadBooks : MonoBehaviour
     {
         // Content pulled below its top gives a negative y; its distance sets the height of the
         // reload panel.
-        if (Input.GetKey(KeyCode.Mouse1) && scrollList.content.anchoredPosition.y < 0)
+        if (Input.GetKey(KeyCode.Mouse0) && scrollList.content.anchoredPosition.y < 0)
         {
             float x = Mathf.Abs(scrollList.content.anchoredPosition.y);
             _dragList = true;
@@ -163,7 +163,7 @@ public class LoadBooks : MonoBehaviour
             }
         }
         
-        if (Input.GetKeyUp(KeyCode.Mouse1))
+        if (Input.GetKeyUp(KeyCode.Mouse0))
         {
             _dragList = false;
             reloading.color = new Color(reloading.color.r, reloading.color.g, reloading.color.b, 0);
@@ -453,6 +453,7 @@ public class LoadBooks : MonoBehaviour
         {
             selectBook = book;
             bookPnl.GetComponent<EasyTween>().OpenObjectAnimation();
+            _manager.openPnlAnim.Add(bookPnl.GetComponent<EasyTween>());
             bookTitleTxt.text = selectBook.title;
             DownloadManager DlManger = FindObjectOfType<DownloadManager>();
             DlManger.downloadBtn.gameObject.SetActive(!book.downloading&&!book.downloaded);

@@ -33,6 +33,9 @@ public class ManageAR : MonoBehaviour
     public GameObject cam;
     public bool lockCam;
     public bool lockAr;
+    [Space(10), Header("Result")]
+    public GameObject truePnl;
+    public GameObject falsePnl;
 
     void Start()
     {
@@ -364,6 +367,17 @@ public class ManageAR : MonoBehaviour
     }
 
     private AudioClip[] _musicCount;
+
+    /// <summary>
+    /// Shows the right-answer or wrong-answer panel for a mini-game's result, then hides it.
+    /// </summary>
+    IEnumerator soundResult(bool result)
+    {
+        GameObject pnl = result ? truePnl : falsePnl;
+        pnl.SetActive(true);
+        yield return new WaitForSeconds(2);
+        pnl.SetActive(false);
+    }
 
     /// <summary>
     /// Back first leaves the camera lock (State 1); only from the live view (State 0) does it

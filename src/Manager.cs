@@ -77,12 +77,14 @@ public class Manager : MonoBehaviour
                 return;
             }
             else exitPnl.OpenObjectAnimation();
+            openPnlAnim.Add(exitPnl);
         }
     }
 
     public void ShowErrorPnl(string error, bool network)
     {
         errorPnl.OpenObjectAnimation();
+        openPnlAnim.Add(errorPnl);
         errorTxt.text = error;
         // The flag only selects which of two titles is shown.
         titleTxt.text = network ? "خطا در اتصال به شبکه" : "خطا در اتصال به اینترنت";
@@ -130,6 +132,7 @@ public class Manager : MonoBehaviour
             yield return new WaitForSeconds(2);
 
             updatePnl.OpenObjectAnimation();
+            openPnlAnim.Add(updatePnl);
             ver.text = "نسخه کنونی " + Application.version;
             newVer.text = "نسخه جدید " + settings.version;
         }

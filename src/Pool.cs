@@ -24,8 +24,8 @@ public class Pool : MonoBehaviour
     {
         for (int i = 0; i < ObjectPool.Length; i++)
         {
-            // A destroyed object compares as false. Its slot gets a fresh inactive copy, but that
-            // copy is not returned on this call.
+            // A destroyed object compares as false. Its slot gets a fresh copy, which is returned
+            // active.
             if (ObjectPool[i] != false)
             {
                 if (!ObjectPool[i].activeSelf)
@@ -37,7 +37,8 @@ public class Pool : MonoBehaviour
             else
             {
                 ObjectPool[i] = Instantiate(ObjectToPool);
-                ObjectPool[i].SetActive(false);
+                ObjectPool[i].SetActive(true);
+                return ObjectPool[i];
             }
         }
         return null;

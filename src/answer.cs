@@ -16,7 +16,7 @@ public class answer : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        if (img != null)
+        if (img == null)
         {
             img = GetComponent<SpriteRenderer>();
         }
@@ -40,7 +40,7 @@ public class answer : MonoBehaviour
     {
         if (img != null)
         {
-            if (ques.TrueAnswer == answerTxt)
+            if (ques.trueAnswer == answerTxt)
             {
                 img.color = trueColor;
             }

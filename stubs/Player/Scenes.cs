@@ -236,6 +236,8 @@ public static class Scenes
         ar.Ui[1].SetActive(false);
         ar.Ui[3].SetActive(false);
         Button("Back", canvas, ar, "BackTOMenu");
+        ar.truePnl = Node("RightAnswer", canvas, false);
+        ar.falsePnl = Node("WrongAnswer", canvas, false);
         loader.pnlDownloadingScreen = Node("DownloadingPanel", canvas, false);
         loader.loadSlider = Add<Image>("Fill", loader.pnlDownloadingScreen.transform);
 
@@ -250,7 +252,11 @@ public static class Scenes
         Button("Eraser", ui.transform, tools, "SelectTools", 1);
         Button("Fill", ui.transform, tools, "SelectTools", 2);
         Button("CustomBrush", ui.transform, tools, "SetCustomBrush", 0);
-        Add<Slider>("BrushSize", ui.transform).onValueChanged.AddPersistentListener(tools, "SetBrushSize");
+        var size = Add<Slider>("BrushSize", ui.transform);
+        size.maxValue = 50;
+        size.value = tools.BrushSize = 20;
+        size.minValue = 5;
+        size.onValueChanged.AddPersistentListener(tools, "SetBrushSize");
         var colors = Node("Colors", ui.transform, false);
         tools.btnsColors = colors;
         var template = Button("ColorButton", colors.transform);
