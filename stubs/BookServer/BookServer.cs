@@ -18,7 +18,7 @@ public class BookServer
 {
     readonly string root;
     readonly HttpListener listener = new HttpListener();
-    readonly Dictionary<string, int> downloads;
+    public readonly Dictionary<string, int> downloads;
 
     public BookServer(int port, string root)
     {

@@ -48,7 +48,8 @@ public static class Player
     {
         var real = Stopwatch.StartNew();
         Wait(1);
-        while (UnityWebRequest.Pending > 0 && real.Elapsed.TotalSeconds < 30 && !Application.quitRequested) Frame();
+        for (int idle = 0; idle < 3 && real.Elapsed.TotalSeconds < 30 && !Application.quitRequested; Frame())
+            idle = UnityWebRequest.Pending > 0 ? 0 : idle + 1;
     }
 
     /// <summary>Frames until the condition holds, for at most the given real seconds.</summary>
