@@ -674,11 +674,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A tap on a 3D object: its scripts hear OnMouseDown, then OnMouseUp.</summary>
-        public static void Tap(GameObject g)
+        /// <summary>A finger on a 3D object: its scripts hear OnMouseDown, or OnMouseUp when it lifts.</summary>
+        public static void Touch(GameObject g, bool down)
         {
-            foreach (var b in g.comps.OfType<MonoBehaviour>().ToList()) Call(b, "OnMouseDown");
-            foreach (var b in g.comps.OfType<MonoBehaviour>().ToList()) Call(b, "OnMouseUp");
+            foreach (var b in g.comps.OfType<MonoBehaviour>().ToList()) Call(b, down ? "OnMouseDown" : "OnMouseUp");
         }
 
         /// <summary>Forgets every object, routine and input, for a fresh start in the same process.</summary>

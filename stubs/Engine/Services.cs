@@ -52,6 +52,7 @@ namespace UnityEngine
             EndFrame();
             axes.Clear();
             touches = new Touch[0];
+            acceleration = mousePosition = Vector3.zero;
         }
     }
 
@@ -323,12 +324,7 @@ namespace UnityEngine
             set => _time = _clip == null ? 0 : Mathf.Clamp(value, 0, _clip.length);
         }
 
-        public void Play()
-        {
-            if (_clip == null) return;
-            if (isPlaying) _time = 0;
-            isPlaying = true;
-        }
+        public void Play() => isPlaying = _clip != null;
 
         public void Pause() => isPlaying = false;
 

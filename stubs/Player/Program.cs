@@ -60,16 +60,17 @@ public static class Player
         return condition();
     }
 
-    /// <summary>The active object of that name, or of that path's last names ("Parent/Child").</summary>
+    /// <summary>The first active object of that name; "A/B" is a B with an A above it.</summary>
     public static GameObject Find(string path)
     {
         var names = path.Split('/');
         return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g =>
         {
-            var t = g.transform;
-            for (int i = names.Length - 1; i >= 0; i--, t = t.parent)
-                if (t == null || t.name != names[i]) return false;
-            return true;
+            int i = names.Length - 1;
+            if (g.name != names[i]) return false;
+            for (var t = g.transform.parent; t != null && i > 0; t = t.parent)
+                if (t.name == names[i - 1]) i--;
+            return i == 0;
         });
     }
 
@@ -80,7 +81,12 @@ public static class Player
         var g = Get(name);
         if (g.GetComponent<Button>() is Button b) { if (b.interactable) b.onClick.Invoke(); }
         else if (g.GetComponent<Toggle>() is Toggle t) { if (t.interactable) t.isOn = !t.isOn; }
-        else Host.Tap(g);
+        else
+        {
+            Host.Touch(g, true);
+            Frame();
+            Host.Touch(g, false);
+        }
     }
 
     public static void Type(string name, string text)
