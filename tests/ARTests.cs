@@ -272,17 +272,19 @@ public class ARTests : App
             a.gameObject.AddComponent<SpriteRenderer>();
             a.answerTxt = text;
             a.falseColor = new Color(1, 0, 0);
+            a.trueColor = new Color(0, 1, 0);
             return a;
         }
         var wrong = Answer("dog");
-        Answer("cat");
+        var right = Answer("cat");
         Player.Frame();
         Host.Touch(wrong.gameObject, true);
         Assert.Equal(new Color(1, 0, 0), wrong.GetComponent<SpriteRenderer>().color);
         Assert.True(Shown("WrongAnswer"));
         Player.Wait(2.1f);
         Assert.False(Shown("WrongAnswer"));
-        Player.Click("Quiz/cat");
+        Host.Touch(right.gameObject, true);
+        Assert.Equal(new Color(0, 1, 0), right.GetComponent<SpriteRenderer>().color);
         Assert.True(Shown("RightAnswer"));
         Player.Wait(2.1f);
 

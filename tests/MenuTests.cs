@@ -20,6 +20,7 @@ public class MenuTests : App
         Assert.Equal("پرطرفدارترین ها", Text("TopTitle"));
         Assert.Equal("https://books.example/BookData/", Manager.BookDataPath);
         Assert.Equal(2, Object.FindObjectOfType<Manager>().settings.moreImgCount);
+        Player.Wait(2);
         Assert.False(Shown("UpdatePanel"));
     }
 
