@@ -191,8 +191,7 @@ public class MenuTests : App
         Assert.True(Shown("Open"));
     }
 
-    [Fact]
-    public void SecondDownloadWaitsInTheQueueOnAShadedBar()
+    void QueueBooksOneAndSix()
     {
         Menu();
         Click("1");
@@ -200,6 +199,12 @@ public class MenuTests : App
         Click("6");
         Click("Download");
         Click("Downloads");
+    }
+
+    [Fact]
+    public void SecondDownloadWaitsInTheQueueOnAShadedBar()
+    {
+        QueueBooksOneAndSix();
         Assert.Equal(new[] { 1, 6 }, Object.FindObjectOfType<DownloadManager>().downloadQueue);
         Assert.Equal("به صف دانلود اضافه شد", Text("DownloadState"));
         Assert.Equal(0.9f, Find("Bars/6").GetComponent<Image>().color.r);
@@ -210,12 +215,7 @@ public class MenuTests : App
     [Fact]
     public void CancelStopsTheRunningDownloadAndStartsTheNext()
     {
-        Menu();
-        Click("1");
-        Click("Download");
-        Click("6");
-        Click("Download");
-        Click("Downloads");
+        QueueBooksOneAndSix();
         Player.Click("Bars/1/CancelBar");
         Assert.Equal(6, Object.FindObjectOfType<DownloadManager>().currentDlBook);
         Player.Click("Cancel");
