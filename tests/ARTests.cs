@@ -164,6 +164,11 @@ public class ARTests : App
         };
         Player.Wait(3);
         Assert.Equal(4, model.transform.localScale.x, 3);
+        Page("page-1").modelar = DefaultTrackableEventHandler.ModleAR.Paint3D;
+        var x = model.transform.position.x;
+        Input.touches = new[] { new Touch { deltaPosition = new Vector2(100, 0), phase = TouchPhase.Moved } };
+        Player.Frame();
+        Assert.Equal(x + 2, model.transform.position.x, 3);
         Input.touches = new Touch[0];
         Click("LockToggle");
         Track("page-1", false);
