@@ -187,7 +187,7 @@ public class ARTests : App
         Input.touches = new[] { new Touch { phase = TouchPhase.Moved } };
         Input.SetAxis("Mouse X", 1);
         Player.Frame();
-        Assert.NotEqual(0, model.transform.localEulerAngles.y);
+        Assert.NotEqual(0, model.transform.eulerAngles.y);
     }
 
     [Fact]

@@ -27,7 +27,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
 
         UnityWebRequest(string url, string method)
         {
@@ -58,19 +57,17 @@ namespace UnityEngine.Networking
                 if (target.StartsWith("file://"))
                 {
                     downloadHandler.data = File.ReadAllBytes(target.Substring(7));
-                    responseCode = 200;
                     return;
                 }
                 var request = new HttpRequestMessage(new HttpMethod(method), target);
                 if (body != null) request.Content = new ByteArrayContent(body) { Headers = { { "Content-Type", "application/x-www-form-urlencoded" } } };
                 using var response = await http.SendAsync(request);
-                responseCode = (int)response.StatusCode;
                 foreach (var h in response.Headers.Concat(response.Content.Headers)) headers[h.Key] = string.Join(",", h.Value);
                 downloadHandler.data = await response.Content.ReadAsByteArrayAsync();
-                if (responseCode >= 400)
+                if ((int)response.StatusCode >= 400)
                 {
                     isHttpError = true;
-                    error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                    error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
             catch (Exception)

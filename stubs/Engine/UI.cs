@@ -24,8 +24,6 @@ namespace UnityEngine.Events
         public void AddPersistentListener(Object target, string method, params object[] args) => persistent.Add((target, method, args));
 
         protected void Add(Delegate d) => runtime.Add(d);
-        protected void RemoveDelegate(Delegate d) => runtime.Remove(d);
-        public void RemoveAllListeners() => runtime.Clear();
 
         protected void Fire(object[] value)
         {
@@ -58,7 +56,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveDelegate(call);
         public void Invoke(T0 arg0) => Fire(new object[] { arg0 });
     }
 }
