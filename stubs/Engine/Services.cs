@@ -139,18 +139,17 @@ namespace UnityEngine
             {
                 var center = c.transform.TransformPoint(c.center);
                 var half = Vector3.Scale(c.transform.lossyScale, c.size) * 0.5f;
+                float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
+                float[] mid = { center.x, center.y, center.z }, ext = { Math.Abs(half.x), Math.Abs(half.y), Math.Abs(half.z) };
                 float near = 0, far = best;
                 bool miss = false;
                 for (int i = 0; i < 3 && !miss; i++)
                 {
-                    float o = i == 0 ? ray.origin.x : i == 1 ? ray.origin.y : ray.origin.z;
-                    float d = i == 0 ? ray.direction.x : i == 1 ? ray.direction.y : ray.direction.z;
-                    float lo = (i == 0 ? center.x : i == 1 ? center.y : center.z) - Math.Abs(i == 0 ? half.x : i == 1 ? half.y : half.z);
-                    float hi = lo + 2 * Math.Abs(i == 0 ? half.x : i == 1 ? half.y : half.z);
-                    if (Math.Abs(d) < 1e-8f) miss = o < lo || o > hi;
+                    float lo = mid[i] - ext[i], hi = mid[i] + ext[i];
+                    if (Math.Abs(d[i]) < 1e-8f) miss = o[i] < lo || o[i] > hi;
                     else
                     {
-                        float t1 = (lo - o) / d, t2 = (hi - o) / d;
+                        float t1 = (lo - o[i]) / d[i], t2 = (hi - o[i]) / d[i];
                         near = Math.Max(near, Math.Min(t1, t2));
                         far = Math.Min(far, Math.Max(t1, t2));
                         miss = near > far;
