@@ -240,6 +240,7 @@ public class LoadBooks : MonoBehaviour
 
     private void LoadBannerList(string loadList)
     {
+        foreach (var strip in bannerLists) Destroy(strip.gameObject);
         bannerLists.Clear();
         banners = JsonHelper.FromJson<BannerInfo>(loadList).ToList();
         // Categories are assumed to run from 1 upwards; one banner strip is created for each, and
