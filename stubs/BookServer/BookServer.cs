@@ -1,7 +1,8 @@
 // Stand-in for the book site (https://books.example/): serves site/ on 127.0.0.1. The catalogue,
 // settings, banners, descriptions and download counts come from its files; the PHP pages the app
 // posts to are answered here, each checking the site's key (site/app/key.txt). A book's data.zip
-// is sent in ten parts a tenth of a second apart, so that a download's progress can be seen.
+// is sent in ten parts, a second apart when run as a program (a tenth of a second for tests), so
+// that a download's progress can be seen and a queue or a cancel can land while it runs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +20,8 @@ public class BookServer
     readonly string root;
     readonly HttpListener listener = new HttpListener();
     public readonly Dictionary<string, int> downloads;
+    /// <summary>Milliseconds between the parts of a data.zip.</summary>
+    public int partDelay = 100;
 
     public BookServer(int port, string root)
     {
@@ -89,7 +92,7 @@ public class BookServer
         int parts = path.EndsWith("data.zip") ? 10 : 1;
         for (int i = 0; i < parts; i++)
         {
-            if (i > 0) Thread.Sleep(100);
+            if (i > 0) Thread.Sleep(partDelay);
             int from = data.Length * i / parts, to = data.Length * (i + 1) / parts;
             response.OutputStream.Write(data, from, to - from);
             response.OutputStream.Flush();
@@ -107,7 +110,7 @@ public class BookServer
     static void Main(string[] args)
     {
         int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
-        new BookServer(port, Path.Combine(AppContext.BaseDirectory, "site"));
+        new BookServer(port, Path.Combine(AppContext.BaseDirectory, "site")) { partDelay = 1000 };
         Console.WriteLine("book site on http://127.0.0.1:" + port + "/");
         Thread.Sleep(Timeout.Infinite);
     }

@@ -104,10 +104,20 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Writes to stdout; a message equal to the one just before it is collapsed, as the console's Collapse does.</summary>
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
-        public static void Log(object message, Object context) => Console.WriteLine(message);
+        static string last;
+
+        public static void Log(object message)
+        {
+            var text = message?.ToString();
+            if (text == last) return;
+            last = text;
+            Console.WriteLine(text);
+        }
+
+        public static void Log(object message, Object context) => Log(message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
     }
 

@@ -1,5 +1,6 @@
-// Stand-in for the Vuforia Engine parts src/ uses: datasets read from their XML, image targets made
-// as "New Game Object"s, and page statuses that the host sets (there is no camera or tracking).
+// Stand-in for the Vuforia Engine parts src/ uses: datasets read from their XML, image targets bound
+// to those placed in the scene under the same name or made as "New Game Object"s, and page statuses
+// that the host sets (there is no camera or tracking).
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -17,7 +18,8 @@ namespace Vuforia
     {
         public enum Status { NO_POSE, LIMITED, DETECTED, TRACKED, EXTENDED_TRACKED, NOT_FOUND = NO_POSE }
         readonly List<ITrackableEventHandler> handlers = new List<ITrackableEventHandler>();
-        public string TrackableName { get; internal set; }
+        /// <summary>Set in a scene or prefab as the inspector sets it, or by the dataset.</summary>
+        public string TrackableName { get; set; }
         public Status CurrentStatus { get; private set; }
 
         public void RegisterTrackableEventHandler(ITrackableEventHandler handler) => handlers.Add(handler);
@@ -66,7 +68,8 @@ namespace Vuforia
         {
             foreach (var (name, size) in dataSet.targets)
             {
-                var target = new GameObject("New Game Object").AddComponent<ImageTargetBehaviour>();
+                var target = Object.FindObjectsOfType<ImageTargetBehaviour>().FirstOrDefault(t => t.TrackableName == name)
+                             ?? new GameObject("New Game Object").AddComponent<ImageTargetBehaviour>();
                 target.TrackableName = name;
                 target.size = size;
             }

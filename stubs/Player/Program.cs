@@ -1,6 +1,7 @@
 // Stand-in for the Unity player on the phone: loads scene 0, runs the frames and turns typed
-// commands into what a user's finger does (click, type, key escape, pull, a page seen or lost by
-// the camera), and prints what the screen shows. Tests drive the app through the same commands.
+// commands into what a user's finger does (click, type, key escape, pull, drag, pinch, tilt, a page
+// seen or lost by the camera), and prints what the screen shows. Tests drive the app through the
+// same commands. INSTALLED_APPS names the packages installed beside the app (split by ',').
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -12,6 +13,7 @@ using RTLTMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
+using UnityEngine.Playables;
 using UnityEngine.UI;
 using Vuforia;
 using Object = UnityEngine.Object;
@@ -26,6 +28,9 @@ public static class Player
         Host.Reset();
         Application.persistentDataPath = dataPath;
         Application.quitRequested = false;
+        var installed = com.unity3d.player.UnityPlayer.currentActivity.getPackageManager().installed;
+        installed.Clear();
+        installed.UnionWith((Environment.GetEnvironmentVariable("INSTALLED_APPS") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries));
         Scenes.Register();
         Host.LoadScene(0);
     }
@@ -83,10 +88,82 @@ public static class Player
         else if (g.GetComponent<Toggle>() is Toggle t) { if (t.interactable) t.isOn = !t.isOn; }
         else
         {
-            Host.Touch(g, true);
+            Press(g);
             Frame();
-            Host.Touch(g, false);
+            Release(g);
         }
+    }
+
+    /// <summary>A finger goes down on a 3D object: the primary button at its point on the screen, and its OnMouseDown.</summary>
+    public static void Press(GameObject g)
+    {
+        Input.mousePosition = ScreenPoint(g);
+        Input.Press(KeyCode.Mouse0);
+        Host.Touch(g, true);
+    }
+
+    public static void Release(GameObject g)
+    {
+        Input.Release(KeyCode.Mouse0);
+        Host.Touch(g, false);
+    }
+
+    /// <summary>Where an object shows on the screen through the main camera.</summary>
+    static Vector3 ScreenPoint(GameObject g)
+    {
+        var cam = Camera.main;
+        var p = Quaternion.Inverse(cam.transform.rotation) * (g.transform.position - cam.transform.position);
+        float t = (float)Math.Tan(cam.fieldOfView * Mathf.Deg2Rad / 2), aspect = (float)Screen.width / Screen.height;
+        return new Vector3((p.x / p.z / (t * aspect) + 1) * Screen.width / 2, (p.y / p.z / t + 1) * Screen.height / 2, 0);
+    }
+
+    /// <summary>One finger from an object, moved by (dx, dy) pixels over ten frames, then lifted.</summary>
+    public static void Drag(string name, float dx, float dy)
+    {
+        var g = Get(name);
+        Vector2 from = ScreenPoint(g);
+        Press(g);
+        Input.touches = new[] { new Touch { position = from, phase = TouchPhase.Began } };
+        Frame();
+        var step = new Vector2(dx / 10, dy / 10);
+        for (int i = 1; i <= 10; i++)
+        {
+            Input.mousePosition = from + new Vector2(step.x * i, step.y * i);
+            Input.SetAxis("Mouse X", step.x * 0.1f);
+            Input.SetAxis("Mouse Y", step.y * 0.1f);
+            Input.touches = new[] { new Touch { position = Input.mousePosition, deltaPosition = step, phase = TouchPhase.Moved } };
+            Frame();
+        }
+        Input.SetAxis("Mouse X", 0);
+        Input.SetAxis("Mouse Y", 0);
+        Input.touches = new[] { new Touch { position = Input.mousePosition, phase = TouchPhase.Ended } };
+        Release(g);
+        Frame();
+        Input.touches = new Touch[0];
+    }
+
+    /// <summary>One finger from an object onto another.</summary>
+    public static void Drag(string name, string onto)
+    {
+        var by = ScreenPoint(Get(onto)) - ScreenPoint(Get(name));
+        Drag(name, by.x, by.y);
+    }
+
+    /// <summary>Two fingers about the screen's centre move apart by this many pixels (together when negative).</summary>
+    public static void Pinch(float distance)
+    {
+        float start = Mathf.Max(150, 10 - distance / 2), step = distance / 20, cx = Screen.width / 2f, cy = Screen.height / 2f;
+        for (int i = 1; i <= 10; i++)
+        {
+            float half = start + step * i;
+            Input.touches = new[]
+            {
+                new Touch { position = new Vector2(cx - half, cy), deltaPosition = new Vector2(-step, 0), phase = TouchPhase.Moved },
+                new Touch { position = new Vector2(cx + half, cy), deltaPosition = new Vector2(step, 0), phase = TouchPhase.Moved },
+            };
+            Frame();
+        }
+        Input.touches = new Touch[0];
     }
 
     public static void Type(string name, string text)
@@ -123,11 +200,21 @@ public static class Player
         content.anchoredPosition = new Vector2(content.anchoredPosition.x, 0);
     }
 
-    public static void Track(string page, bool seen) =>
-        (Object.FindObjectsOfType<TrackableBehaviour>().FirstOrDefault(t => t.TrackableName == page)
-         ?? throw new ArgumentException("no page " + page)).SetStatus(seen ? TrackableBehaviour.Status.TRACKED : TrackableBehaviour.Status.NO_POSE);
+    /// <summary>The camera sees or loses a page; while Vuforia runs, a seen page lies 20 below the camera.</summary>
+    public static void Track(string page, bool seen)
+    {
+        var target = Object.FindObjectsOfType<TrackableBehaviour>().FirstOrDefault(t => t.TrackableName == page)
+                     ?? throw new ArgumentException("no page " + page);
+        var camera = Object.FindObjectOfType<VuforiaBehaviour>();
+        if (seen && camera != null && camera.enabled)
+        {
+            camera.transform.position = target.transform.position + new Vector3(0, 20, 0);
+            camera.transform.eulerAngles = new Vector3(90, 0, 0);
+        }
+        target.SetStatus(seen ? TrackableBehaviour.Status.TRACKED : TrackableBehaviour.Status.NO_POSE);
+    }
 
-    /// <summary>The active texts, buttons, toggles, sliders and images, one a line, indented by depth.</summary>
+    /// <summary>The active texts, buttons, toggles, sliders, images and shown 3D objects, one a line, indented by depth.</summary>
     public static string Show()
     {
         var sb = new StringBuilder("-- scene " + Host.activeScene + " --\n");
@@ -141,10 +228,13 @@ public static class Player
             if (g.GetComponent<Toggle>() is Toggle tg) line = (tg.isOn ? "[x] " : "[ ] ") + g.name;
             if (g.GetComponent<Slider>() is Slider s) line = g.name + ": " + s.value.ToString("0.0") + "/" + s.maxValue.ToString("0.0");
             if (g.GetComponent<TMP_InputField>() is TMP_InputField f) line = g.name + ": [" + f.text + "]";
+            if (g.GetComponent<Renderer>() is Renderer rd && rd.enabled || g.GetComponent<Collider>() is Collider cl && cl.enabled)
+                line = g.name + " at " + t.position + " scale " + t.localScale + " rotation " + t.eulerAngles;
             if (g.GetComponent<RTLTextMeshPro>() is RTLTextMeshPro r && r.text != "") line = (line == null ? "" : line + " ") + g.name + ": " + r.text;
             if (g.GetComponent<Image>() is Image im && im.fillAmount < 1) line = g.name + ": " + Mathf.RoundToInt(im.fillAmount * 100) + "%";
             if (g.GetComponent<RawImage>() is RawImage ri && ri.texture != null) line = (line ?? g.name) + " (image " + ri.texture.width + "x" + ri.texture.height + ")";
             if (g.GetComponent<TrackableBehaviour>() is TrackableBehaviour tb) line = "page " + tb.TrackableName + ": " + tb.CurrentStatus;
+            if (g.GetComponent<PlayableDirector>() is PlayableDirector pd) line = g.name + ": timeline played " + pd.playCount + "x";
             if (line != null) sb.Append(pad).Append(line).Append('\n');
             foreach (Transform c in t) Walk(c, line == null ? depth : depth + 1);
         }
@@ -168,10 +258,20 @@ public static class Player
                 case "pull": Pull(float.Parse(parts[1])); break;
                 case "track": Track(parts[1], true); break;
                 case "lose": Track(parts[1], false); break;
+                case "drag":
+                    var to = parts[2].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (to.Length == 2) Drag(parts[1], float.Parse(to[0]), float.Parse(to[1]));
+                    else Drag(parts[1], to[0]);
+                    break;
+                case "pinch": Pinch(float.Parse(parts[1])); break;
+                case "tilt":
+                    var a = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(float.Parse).Concat(new float[3]).ToArray();
+                    Input.acceleration = new Vector3(a[0], a[1], a[2]);
+                    break;
                 case "wait": Wait(float.Parse(parts[1])); break;
                 case "show": Console.Write(Show()); return true;
                 case "quit": return false;
-                default: Console.WriteLine("commands: click NAME, type NAME TEXT, key escape, pull DISTANCE, track PAGE, lose PAGE, wait SECONDS, show, quit"); return true;
+                default: Console.WriteLine("commands: click NAME, type NAME TEXT, key escape, pull DISTANCE, drag NAME DX DY, drag NAME OTHER, pinch DISTANCE, tilt X Y Z, track PAGE, lose PAGE, wait SECONDS, show, quit"); return true;
             }
         }
         catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
@@ -193,9 +293,6 @@ public static class Player
         var data = args.FirstOrDefault() ?? Environment.GetEnvironmentVariable("BOOKS_DATA")
                    ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ar-books");
         Start(data);
-        Console.Write(Show());
-        Until(() => Host.activeScene != "0", 5);
-        Settle();
         Console.Write(Show());
         for (string line; (line = Console.ReadLine()) != null;)
             if (!Command(line)) break;
