@@ -1,12 +1,14 @@
-// Stand-in for the app's Unity scenes and the book content's prefab: scene 0 (splash), scene 1
+// Stand-in for the app's Unity scenes and the book content's prefabs: scene 0 (splash), scene 1
 // "Menu" and scene 2 (AR) are built in code with the objects, prefabs and inspector wiring that
-// src/'s components look up, read or call; "product-6" is registered for book bundles to name.
+// src/'s components look up, read or call; "product-6" and "product-7" are registered for book
+// bundles to name.
 using System.Collections.Generic;
 using RTLTMPro;
 using TMPro;
 using unitycoder_MobilePaint;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Playables;
 using UnityEngine.UI;
 using Vuforia;
 
@@ -18,6 +20,7 @@ public static class Scenes
         Host.RegisterScene(1, "Menu", Menu);
         Host.RegisterScene(2, "AR", AR);
         AssetBundle.RegisterPrefab(Product6());
+        AssetBundle.RegisterPrefab(Product7());
     }
 
     static GameObject Node(string name, Transform parent, bool active = true)
@@ -61,6 +64,10 @@ public static class Scenes
         var s = Add<SplashManager>("SplashManager", canvas);
         s.splashData = new SplashManager.SplashData();
         s.logoAnim = Node("Logo", canvas, false);
+        var logo = s.logoAnim.AddComponent<EasyTween>();
+        logo.panel = Text("LogoTitle", s.logoAnim.transform, "کتاب های جادویی").gameObject;
+        logo.panel.SetActive(false);
+        s.logoAnim.AddComponent<ActivateOnEnable>().EasyTweenStart = logo;
         s.splashTxt1 = Text("SplashText1", canvas);
         s.splashTxt2 = Text("SplashText2", canvas);
         s.pic1 = Add<RawImage>("SplashPic1", canvas);
@@ -78,6 +85,7 @@ public static class Scenes
         s.notInistallAppPnl = Panel("NotInstalledPanel", canvas);
         Button("DownloadApp", s.notInistallAppPnl.transform, s, "DownloadApp");
         Button("Quit", s.notInistallAppPnl.transform, s, "Quit");
+        Button("CompanionApp", canvas, s.notInistallAppPnl, "OpenObjectAnimation");
         var exit = Add<exit>("Exit", canvas);
         Button("ExitButton", canvas, exit, "exit_btn");
     }
@@ -113,6 +121,7 @@ public static class Scenes
         var content = (RectTransform)Node("Content", books.scrollList.transform).transform;
         content.pivot = new Vector2(0, 1);
         content.sizeDelta = new Vector2(Screen.width, 0);
+        content.gameObject.AddComponent<ScrollExpander>();
         books.scrollList.content = content;
         books.contentsList = content;
         var top = Node("TopPanel", content, false);
@@ -125,6 +134,7 @@ public static class Scenes
         books.bannerPnl = strip.gameObject;
 
         var block = Prefab("BookBlock");
+        ((RectTransform)block.transform).sizeDelta = new Vector2(Screen.width, 400);
         block.AddComponent<GridLayoutGroup>();
         block.AddComponent<GridScalar>().cols = 3;
         books.booksListPrefab = block.transform;
@@ -236,8 +246,10 @@ public static class Scenes
         ar.Ui[1].SetActive(false);
         ar.Ui[3].SetActive(false);
         Button("Back", canvas, ar, "BackTOMenu");
-        ar.truePnl = Node("RightAnswer", canvas, false);
-        ar.falsePnl = Node("WrongAnswer", canvas, false);
+        ar.truePnl = Text("RightAnswer", canvas, "آفرین!").gameObject;
+        ar.truePnl.SetActive(false);
+        ar.falsePnl = Text("WrongAnswer", canvas, "دوباره سعی کن").gameObject;
+        ar.falsePnl.SetActive(false);
         loader.pnlDownloadingScreen = Node("DownloadingPanel", canvas, false);
         loader.loadSlider = Add<Image>("Fill", loader.pnlDownloadingScreen.transform);
 
@@ -310,6 +322,94 @@ public static class Scenes
         back.gameObject.SetActive(false);
         b.BtnsAr = new[] { stories, k.gameObject, p.gameObject, back.gameObject };
         init.ArBtn = buttons;
+        return product;
+    }
+
+    /// <summary>A piece of 3D content with a renderer (and a collider), hidden until its page is found.</summary>
+    static GameObject Piece(string name, Transform parent, float x, float z, bool collider = true)
+    {
+        var g = Node(name, parent);
+        g.transform.localPosition = new Vector3(x, 0, z);
+        g.AddComponent<SpriteRenderer>().enabled = false;
+        if (!collider) return g;
+        var c = g.AddComponent<Collider>();
+        c.size = new Vector3(1.5f, 0.01f, 1.5f);
+        c.enabled = false;
+        return g;
+    }
+
+    static T Page<T>(string name, Transform product, float x) where T : Component
+    {
+        var page = Node(name, product);
+        page.transform.localPosition = new Vector3(x, 0, 0);
+        page.AddComponent<ImageTargetBehaviour>().TrackableName = name;
+        return page.AddComponent<T>();
+    }
+
+    /// <summary>Book 7's content: a games page, a drawing page and a 3D page, lying flat 40 apart.</summary>
+    static GameObject Product7()
+    {
+        var product = Prefab("product-7");
+        AudioClip right = AudioClip.Create("right", 4000, 1, 8000, false), wrong = AudioClip.Create("wrong", 4000, 1, 8000, false);
+
+        var games = Page<MyTrackableEventHandler>("games", product.transform, 0).transform;
+        games.gameObject.AddComponent<MyUIHoverListener>().IgnoreMe = ~0;
+        var quiz = Node("Quiz", games).AddComponent<question>();
+        quiz.transform.localPosition = new Vector3(0, 0, 6);
+        quiz.trueAnswer = "گربه";
+        quiz.SoundsFX = new[] { right, wrong };
+        foreach (var (name, text, x) in new[] { ("Cat", "گربه", -3f), ("Dog", "سگ", 0f), ("Fish", "ماهی", 3f) })
+        {
+            var a = Piece(name, quiz.transform, x, 0).AddComponent<answer>();
+            a.answerTxt = text;
+            a.trueColor = new Color(0, 1, 0);
+            a.falseColor = new Color(1, 0, 0);
+            a.txt = Add<TextMeshPro>("Label", a.transform);
+            a.txt.gameObject.AddComponent<SetFont>();
+        }
+        var board = Piece("Board", games, 0, -3).transform;
+        board.GetComponent<Collider>().size = new Vector3(12, 0.01f, 8);
+        var slot = Node("Slot", board).transform;
+        slot.localPosition = new Vector3(-3, 0, 0);
+        DragPic Drag(string name, Transform parent, float x, float z)
+        {
+            var d = Piece(name, parent, x, z).AddComponent<DragPic>();
+            d.gameObject.AddComponent<AudioSource>();
+            d.snd = new[] { right };
+            return d;
+        }
+        Drag("PuzzlePiece", slot, 1.5f, 2).puzzel = true;
+        var pairA = Drag("PairA", board, 1, 1);
+        var pairB = Drag("PairB", board, 4, -1);
+        pairA.otherObject = pairB.gameObject;
+        pairB.otherObject = pairA.gameObject;
+        var stage = Node("Stage", games).transform;
+        stage.localPosition = new Vector3(4, 0, -9);
+        Add<PlayableDirector>("Timeline", stage);
+        Piece("Play", stage, 0, 0).AddComponent<ClickToPlay>();
+        Piece("Ball", games, -4, -9).AddComponent<Ball_Rolling>();
+
+        var figure = Node("Figure", Page<DefaultTrackableEventHandler>("draw", product.transform, 40).transform).transform;
+        figure.localScale = new Vector3(1, 1, 2);
+        var view = Add<Camera>("View", figure);
+        view.gameObject.AddComponent<SetOrthographicSize>();
+        view.gameObject.SetActive(false);
+        Piece("Outline", figure, 0, 0, false);
+        Piece("Hint", figure, 0, 3, false);
+        var points = Node("Points", figure).transform;
+        Piece("Point", points, -3, 0).AddComponent<pointDraw>();
+        foreach (var (name, x) in new[] { ("Line1", -1.5f), ("Line2", 1.5f) })
+        {
+            var mask = Add<SpriteMask>(name, points, false);
+            mask.transform.localPosition = new Vector3(x, 0, 0);
+            mask.size = new Vector3(3, 1, 1);
+            mask.enabled = false;
+        }
+
+        var page3D = Page<DefaultTrackableEventHandler>("model3d", product.transform, 80);
+        page3D.modelar = DefaultTrackableEventHandler.ModleAR.Paint3D;
+        page3D.Music = true;
+        Piece("Model", page3D.transform, 0, 0).AddComponent<RotateObj>();
         return product;
     }
 }
