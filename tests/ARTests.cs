@@ -86,17 +86,16 @@ public class ARTests : App
     [Fact]
     public void MyTrackableHandlerShowsItsChildrenAndSetsTheTarget()
     {
-        Open(1);
-        var target = new GameObject("Extra").AddComponent<ImageTargetBehaviour>();
-        target.gameObject.AddComponent<MyTrackableEventHandler>();
-        var model = new GameObject("Model").AddComponent<SpriteRenderer>();
-        model.transform.SetParent(target.transform);
-        Player.Frame();
-        target.SetStatus(TrackableBehaviour.Status.TRACKED);
-        Assert.True(model.enabled);
-        Assert.Equal(target.gameObject, AR.Target);
-        target.SetStatus(TrackableBehaviour.Status.NO_POSE);
-        Assert.False(model.enabled);
+        Open(7);
+        var quiz = Find("games/Quiz/Cat");
+        Assert.False(quiz.GetComponent<SpriteRenderer>().enabled);
+        Track("games");
+        Assert.Equal(Find("games"), AR.Target);
+        Assert.True(quiz.GetComponent<SpriteRenderer>().enabled && quiz.GetComponent<Collider>().enabled);
+        Assert.Contains("Cat at (-3.0, 0.0, 6.0)", Player.Show());
+        Track("games", false);
+        Assert.False(quiz.GetComponent<SpriteRenderer>().enabled);
+        Assert.DoesNotContain("Cat at", Player.Show());
     }
 
     [Fact]
@@ -148,7 +147,7 @@ public class ARTests : App
     }
 
     [Fact]
-    public void DragToggleTurnsScalingAndPaintingOnAndLosingThePageResetsTheModel()
+    public void DragToggleTurnsScalingAndPaintingOnAndOff()
     {
         Open(1);
         Track("page-1");
@@ -157,37 +156,30 @@ public class ARTests : App
         Click("LockToggle");
         Click("DragToggle");
         Assert.True(model.GetComponent<ScaleObj>().canScale && Paint.enabled);
-        Input.touches = new[]
-        {
-            new Touch { position = new Vector2(0, 0), deltaPosition = new Vector2(-50, 0), phase = TouchPhase.Moved },
-            new Touch { position = new Vector2(400, 0), deltaPosition = new Vector2(50, 0), phase = TouchPhase.Moved },
-        };
-        Player.Wait(3);
+        Player.Pinch(1000);
         Assert.Equal(4, model.transform.localScale.x, 3);
-        Page("page-1").modelar = DefaultTrackableEventHandler.ModleAR.Paint3D;
-        var x = model.transform.position.x;
-        Input.touches = new[] { new Touch { deltaPosition = new Vector2(100, 0), phase = TouchPhase.Moved } };
-        Player.Frame();
-        Assert.Equal(x + 2, model.transform.position.x, 3);
-        Input.touches = new Touch[0];
         Click("LockToggle");
         Track("page-1", false);
-        Assert.Equal(1, model.transform.localScale.x);
         Assert.False(model.GetComponent<ScaleObj>().canScale || Paint.enabled);
     }
 
     [Fact]
-    public void OneFingerDragTurnsARotatableModel()
+    public void LockedModelTurnsPansAndPinchesAndLosingThePageResetsItsScale()
     {
-        Open(1);
-        var model = Find("page-1/GameObject");
-        var rotate = model.AddComponent<RotateObj>();
-        Track("page-1");
-        AR.sendDragToObj(true);
-        Input.touches = new[] { new Touch { phase = TouchPhase.Moved } };
-        Input.SetAxis("Mouse X", 1);
-        Player.Frame();
-        Assert.NotEqual(0, model.transform.eulerAngles.y);
+        Open(7);
+        Track("model3d");
+        var model = Find("model3d/Model").transform;
+        Click("LockToggle");
+        Click("DragToggle");
+        Player.Drag("Model", 200, 0);
+        Assert.Equal(360 - 59.3f, model.eulerAngles.y, 0);
+        Assert.NotEqual(80, model.position.x);
+        Player.Pinch(-1000);
+        Assert.Equal(0.5f, model.localScale.x, 3);
+        Click("LockToggle");
+        Track("model3d", false);
+        Assert.Equal(Vector3.one, model.localScale);
+        Assert.Equal(80, model.position.x);
     }
 
     [Fact]
@@ -263,91 +255,68 @@ public class ARTests : App
     }
 
     [Fact]
-    public void MiniGameResultsReachTheAnswerPanels()
+    public void QuizAndPuzzleResultsReachTheAnswerPanels()
     {
-        Open(1);
-        Track("page-1");
-        var quiz = new GameObject("Quiz").AddComponent<question>();
-        quiz.trueAnswer = "cat";
-        quiz.SoundsFX = new[] { AR.ShotFx, AR.ShotFx };
-        answer Answer(string text)
-        {
-            var a = new GameObject(text).AddComponent<answer>();
-            a.transform.SetParent(quiz.transform);
-            a.gameObject.AddComponent<SpriteRenderer>();
-            a.answerTxt = text;
-            a.falseColor = new Color(1, 0, 0);
-            a.trueColor = new Color(0, 1, 0);
-            return a;
-        }
-        var wrong = Answer("dog");
-        var right = Answer("cat");
+        Open(7);
+        Track("games");
+        GameObject dog = Find("Dog"), cat = Find("Cat");
+        Player.Press(dog);
+        Assert.Equal(new Color(1, 0, 0), dog.GetComponent<SpriteRenderer>().color);
+        Player.Release(dog);
         Player.Frame();
-        Host.Touch(wrong.gameObject, true);
-        Assert.Equal(new Color(1, 0, 0), wrong.GetComponent<SpriteRenderer>().color);
         Assert.True(Shown("WrongAnswer"));
+        Assert.Equal("wrong", Find("Quiz").GetComponent<AudioSource>().oneShots.Last().name);
         Player.Wait(2.1f);
         Assert.False(Shown("WrongAnswer"));
-        Host.Touch(right.gameObject, true);
-        Assert.Equal(new Color(0, 1, 0), right.GetComponent<SpriteRenderer>().color);
+        Player.Press(cat);
+        Assert.Equal(new Color(0, 1, 0), cat.GetComponent<SpriteRenderer>().color);
+        Player.Release(cat);
+        Assert.Equal(Color.white, cat.GetComponent<SpriteRenderer>().color);
         Assert.True(Shown("RightAnswer"));
         Player.Wait(2.1f);
 
-        var piece = new GameObject("Piece").AddComponent<DragPic>();
-        piece.gameObject.AddComponent<AudioSource>();
-        piece.puzzel = true;
-        piece.snd = new[] { AR.ShotFx };
-        piece.transform.localPosition = new Vector3(0.2f, 0, 0);
-        Player.Frame();
-        Player.Click("Piece");
-        Assert.Equal(Vector3.zero, piece.transform.localPosition);
+        Player.Drag("PuzzlePiece", 0, 30);
+        Assert.NotEqual(Vector3.zero, Find("PuzzlePiece").transform.localPosition);
+        Assert.False(Shown("RightAnswer"));
+        Player.Drag("PuzzlePiece", "Slot");
+        Assert.Equal(Vector3.zero, Find("PuzzlePiece").transform.localPosition);
         Assert.True(Shown("RightAnswer"));
         Player.Wait(2.1f);
+        Player.Drag("PairA", "PairB");
+        Assert.Equal(new Vector3(-0.085f, 0, -0.001f), Find("PairA").transform.localPosition);
+        Assert.Equal(new Vector3(0.085f, 0, -0.001f), Find("PairB").transform.localPosition);
+        Assert.True(Shown("RightAnswer"));
+    }
 
-        var figure = new GameObject("Figure").transform;
-        var view = new GameObject("View");
-        foreach (var n in new[] { view, new GameObject("A"), new GameObject("B") }) n.transform.SetParent(figure);
-        view.SetActive(false);
-        var points = new GameObject("Points").transform;
-        points.SetParent(figure);
-        var point = new GameObject("Point").AddComponent<pointDraw>();
-        point.transform.SetParent(points);
-        var mask = new GameObject("Mask").AddComponent<SpriteMask>();
-        mask.transform.SetParent(points);
-        mask.gameObject.SetActive(false);
-        Player.Frame();
+    [Fact]
+    public void TappingThePointsDrawsTheFigureAndMovesTheCamera()
+    {
+        Open(7);
+        Track("draw");
         Player.Click("Point");
-        Assert.True(view.activeSelf && mask.gameObject.activeSelf && !Shown("Figure/A"));
+        Assert.True(Shown("Line1") && !Shown("Line2") && Shown("Point"));
+        Player.Click("Point");
+        Assert.True(Shown("Line2") && Shown("View") && !Shown("Point") && !Shown("Outline") && !Shown("Hint"));
+        Player.Frame();
+        Assert.Equal(10, Find("View").GetComponent<Camera>().orthographicSize);
         Assert.True(Shown("RightAnswer"));
-        Assert.Equal(Camera.main.transform.position, Page("page-1").CamPos);
+        Assert.Equal(new Vector3(40, 14, -20), Camera.main.transform.position);
+        Assert.Equal(Camera.main.transform.position, Page("draw").CamPos);
     }
 
     [Fact]
     public void ContentScriptsPlayTiltAndLogTaps()
     {
-        Open(1);
-        var stage = new GameObject("Stage").transform;
-        var director = new GameObject("Timeline").AddComponent<UnityEngine.Playables.PlayableDirector>();
-        director.transform.SetParent(stage);
-        new GameObject("Play").AddComponent<ClickToPlay>().transform.SetParent(stage);
-        var ball = new GameObject("Ball").AddComponent<Ball_Rolling>();
-        var box = new GameObject("Box").AddComponent<Collider>();
-        box.transform.position = new Vector3(0, 0, 10);
-        box.gameObject.AddComponent<MyUIHoverListener>().IgnoreMe = ~0;
-        Player.Frame();
-        Player.Click("Play");
-        Assert.Equal(1, director.playCount);
-        Input.acceleration = new Vector3(0.5f, 0.2f, 0);
-        Player.Frame();
-        Assert.NotEqual(Quaternion.identity.eulerAngles, ball.transform.eulerAngles);
+        Open(7);
+        Track("games");
         var log = new System.IO.StringWriter();
         var stdout = System.Console.Out;
         System.Console.SetOut(log);
-        Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-        Input.Press(KeyCode.Mouse0);
-        Player.Frame();
-        Input.Release(KeyCode.Mouse0);
+        Player.Click("Play");
         System.Console.SetOut(stdout);
-        Assert.Contains("Get Rekt Box", log.ToString());
+        Assert.Contains("Get Rekt Play", log.ToString());
+        Assert.Equal(1, Find("Timeline").GetComponent<UnityEngine.Playables.PlayableDirector>().playCount);
+        Player.Command("tilt 0.5 0.2");
+        Assert.NotEqual(Quaternion.identity.eulerAngles, Find("Ball").transform.eulerAngles);
     }
 }

@@ -28,6 +28,7 @@ public abstract class App : IDisposable
         free.Stop();
         Site = new BookServer(port, SiteRoot);
         Environment.SetEnvironmentVariable("UNITY_URL_MAP", "https://books.example/=http://127.0.0.1:" + port + "/");
+        Environment.SetEnvironmentVariable("INSTALLED_APPS", null);
         LoadBooks.CurrentBook = null;
         Application.version = "1.0";
         Application.openedUrls.Clear();

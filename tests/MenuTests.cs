@@ -49,7 +49,9 @@ public class MenuTests : App
     public void CatalogueComesFromTheSiteWithIconsAndIsCached()
     {
         Menu();
-        Assert.Equal(new[] { "1", "2", "3", "6" }, Catalogue());
+        Assert.Equal(new[] { "1", "2", "3", "6", "7" }, Catalogue());
+        Assert.Equal(new Vector2(105, 135).ToString(), Find("BookBlock(Clone)").GetComponent<GridLayoutGroup>().cellSize.ToString());
+        Assert.Equal(400, ((RectTransform)Find("Content").transform).sizeDelta.y);
         Assert.Equal(64, Find("BookBlock(Clone)/1").GetComponent<BookBtnParts>().iconBook.texture.width);
         Assert.Equal(File.ReadAllText(SiteFile("app/books.json")), File.ReadAllText(Books("List.dat")));
         Assert.True(File.Exists(Books("6/icon.jpg")));
@@ -76,7 +78,7 @@ public class MenuTests : App
         File.SetLastWriteTimeUtc(Books("List.dat"), new DateTime(2020, 1, 1));
         Menu();
         Assert.Equal(new DateTime(2020, 1, 1), File.GetLastWriteTimeUtc(Books("List.dat")));
-        Assert.Equal(4, Catalogue().Length);
+        Assert.Equal(5, Catalogue().Length);
     }
 
     [Fact]
@@ -96,7 +98,7 @@ public class MenuTests : App
     public void PopularListIsOrderedByDownloads()
     {
         Menu();
-        Assert.Equal(new[] { "2", "1", "6", "3" }, Children("TopList"));
+        Assert.Equal(new[] { "2", "1", "6", "7", "3" }, Children("TopList"));
     }
 
     [Fact]
@@ -122,14 +124,15 @@ public class MenuTests : App
     public void PullOfAHundredReloadsTheListAndAShorterOneDoesNot()
     {
         Menu();
-        File.WriteAllText(SiteFile("app/books.json"), File.ReadAllText(SiteFile("app/books.json")).Replace("\n]}", ",\n{\"id\":7,\"category\":\"2\",\"title\":\"new\"}\n]}"));
+        File.WriteAllText(SiteFile("app/books.json"), File.ReadAllText(SiteFile("app/books.json")).Replace("\n]}", ",\n{\"id\":8,\"category\":\"2\",\"title\":\"new\"}\n]}"));
         Player.Pull(60);
         Player.Settle();
-        Assert.DoesNotContain("7", Catalogue());
+        Assert.DoesNotContain("8", Catalogue());
         Player.Pull(120);
         Player.Settle();
-        Assert.Equal(new[] { "1", "2", "3", "6", "7" }, Catalogue());
-        Assert.Equal(5, Object.FindObjectOfType<LoadBooks>().books.Count);
+        Assert.Equal(new[] { "1", "2", "3", "6", "7", "8" }, Catalogue());
+        Assert.Equal(6, Object.FindObjectOfType<LoadBooks>().books.Count);
+        Assert.Equal(2, Object.FindObjectsOfType<RawImage>().Count(r => r.name == "Banner(Clone)"));
     }
 
     [Fact]
@@ -152,13 +155,13 @@ public class MenuTests : App
     {
         Menu();
         Click("PaintToggle");
-        Assert.Equal(new[] { "1", "6" }, Catalogue());
+        Assert.Equal(new[] { "1", "6", "7" }, Catalogue());
         Assert.Equal("کتاب های رنگ آمیزی", Text("BooksTitle"));
         Click("PaintToggle");
         Click("AudioToggle");
         Assert.Equal(new[] { "2", "3" }, Catalogue());
         Click("AudioToggle");
-        Assert.Equal(new[] { "1", "2", "3", "6" }, Catalogue());
+        Assert.Equal(new[] { "1", "2", "3", "6", "7" }, Catalogue());
     }
 
     [Fact]
@@ -280,19 +283,25 @@ public class MenuTests : App
     }
 
     [Fact]
-    public void SorryPanelShowsOnFirstRunAndTheCompanionAppStartsWhenInstalled()
+    public void SorryPanelShowsOnFirstRunAndTheCompanionAppFailsWhenNotInstalled()
     {
         Menu();
         Player.Click("OpenApp");
         Assert.Contains(Host.errors, e => e.Contains("NullPointerException"));
-        com.unity3d.player.UnityPlayer.currentActivity.getPackageManager().installed.Add("com.Magic.Art.misarix");
-        Player.Click("OpenApp");
-        Assert.Equal("com.Magic.Art.misarix", com.unity3d.player.UnityPlayer.currentActivity.started.Last());
-        Assert.True(Application.quitRequested);
-        com.unity3d.player.UnityPlayer.currentActivity.getPackageManager().installed.Clear();
+        Assert.False(Application.quitRequested);
         Player.Click("CloseSorry");
         Assert.False(Shown("SorryPanel"));
         Menu();
         Assert.False(Shown("SorryPanel"));
+    }
+
+    [Fact]
+    public void CompanionAppStartsWhenInstalledBesideTheApp()
+    {
+        Environment.SetEnvironmentVariable("INSTALLED_APPS", "com.Magic.Art.misarix");
+        Menu();
+        Player.Click("OpenApp");
+        Assert.Equal("com.Magic.Art.misarix", com.unity3d.player.UnityPlayer.currentActivity.started.Last());
+        Assert.True(Application.quitRequested);
     }
 }

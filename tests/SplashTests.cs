@@ -12,7 +12,7 @@ public class SplashTests : App
         StartApp();
         Assert.False(Shown("Logo"));
         Player.Wait(0.6f);
-        Assert.True(Shown("Logo"));
+        Assert.True(Shown("Logo") && Shown("LogoTitle"));
         Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(Data, "books")));
         Player.Wait(1.3f);
         Assert.Equal("0", Host.activeScene);
@@ -57,9 +57,12 @@ public class SplashTests : App
     public void LeavingOpensTheAppLinkOrQuits()
     {
         StartApp();
-        Object.FindObjectOfType<SplashManager>().notInistallAppPnl.OpenObjectAnimation();
+        Player.Click("CompanionApp");
         Player.Click("DownloadApp");
         Assert.Equal("https://downloads.example/app.apk", Assert.Single(Application.openedUrls));
+        Assert.True(Application.quitRequested);
+        Application.quitRequested = false;
+        Player.Click("Quit");
         Assert.True(Application.quitRequested);
         Application.quitRequested = false;
         Player.Key(KeyCode.Escape);
