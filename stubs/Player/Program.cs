@@ -108,10 +108,11 @@ public static class Player
         Host.Touch(g, false);
     }
 
-    /// <summary>Where an object shows on the screen through the main camera.</summary>
+    /// <summary>Where an object shows on the screen through the main camera (the last touch where there is none).</summary>
     static Vector3 ScreenPoint(GameObject g)
     {
         var cam = Camera.main;
+        if (cam == null) return Input.mousePosition;
         var p = Quaternion.Inverse(cam.transform.rotation) * (g.transform.position - cam.transform.position);
         float t = (float)Math.Tan(cam.fieldOfView * Mathf.Deg2Rad / 2), aspect = (float)Screen.width / Screen.height;
         return new Vector3((p.x / p.z / (t * aspect) + 1) * Screen.width / 2, (p.y / p.z / t + 1) * Screen.height / 2, 0);
