@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using unitycoder_MobilePaint;
 using UnityEngine;
@@ -59,6 +60,9 @@ public class ARTests : App
     {
         Open(6);
         Assert.Equal(new[] { "Paint2D-1", "Paint2D-2" }, Children("product-6/Paint2D"));
+        Assert.DoesNotContain("k-1", Player.Show());
+        Track("Paint2D-2");
+        Assert.Single(Player.Show().Split('\n'), l => l.Trim() == "[k-1]");
         Assert.NotNull(Find("Paint2D-2/Game Object/PageButtons(Clone)").GetComponent<BtnsPaint2D>());
         Assert.NotNull(Find("Paint2D-2/Game Object").GetComponent<ScaleObj>());
     }
@@ -189,7 +193,8 @@ public class ARTests : App
         Track("Paint2D-2");
         Player.Frame();
         Assert.Equal(120, ((RectTransform)Find("Paint2D-2/k-1").transform).anchoredPosition.x);
-        Assert.Equal(-120, ((RectTransform)Find("Paint2D-1/k-1").transform).anchoredPosition.x);
+        Assert.Equal(-120, ((RectTransform)Find("Paint2D-1").GetComponentInChildren<BtnsPaint2D>().BtnsAr[1].transform).anchoredPosition.x);
+        Assert.Throws<ArgumentException>(() => Player.Click("Paint2D-1/k-1"));
         Click("Paint2D-2/Persian");
         Assert.Equal("f-2", AR.arPlayer.clip.name);
         Assert.True(AR.arPlayer.isPlaying);
@@ -199,7 +204,10 @@ public class ARTests : App
         Click("LockToggle");
         Assert.True(buttons.background.enabled);
         Assert.Equal("p2", buttons.background.texture.name);
+        Assert.Contains("Background (image", Player.Show());
         Click("LockToggle");
+        Assert.DoesNotContain("Background", Player.Show());
+        Track("Paint2D-2");
         Click("Paint2D-2/Paint");
         Assert.Equal(new[] { "back" }, buttons.BtnsAr.Where(b => b.activeSelf).Select(b => b.name));
         Assert.True(Shown("PaintUI") && AR.Paint2D.activeSelf);

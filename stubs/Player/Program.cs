@@ -65,19 +65,22 @@ public static class Player
         return condition();
     }
 
-    /// <summary>The first active object of that name; "A/B" is a B with an A above it.</summary>
+    /// <summary>The first active object of that name on screen; "A/B" is a B with an A above it.</summary>
     public static GameObject Find(string path)
     {
         var names = path.Split('/');
         return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g =>
         {
             int i = names.Length - 1;
-            if (g.name != names[i]) return false;
+            if (g.name != names[i] || UnderHiddenCanvas(g.transform)) return false;
             for (var t = g.transform.parent; t != null && i > 0; t = t.parent)
                 if (t.name == names[i - 1]) i--;
             return i == 0;
         });
     }
+
+    /// <summary>A disabled Canvas is neither drawn nor touched, nor is anything under it.</summary>
+    static bool UnderHiddenCanvas(Transform t) => t != null && (t.GetComponent<Canvas>() is Canvas c && !c.enabled || UnderHiddenCanvas(t.parent));
 
     static GameObject Get(string name) => Find(name) ?? throw new ArgumentException("nothing named " + name + " on screen");
 
@@ -215,13 +218,13 @@ public static class Player
         target.SetStatus(seen ? TrackableBehaviour.Status.TRACKED : TrackableBehaviour.Status.NO_POSE);
     }
 
-    /// <summary>The active texts, buttons, toggles, sliders, images and shown 3D objects, one a line, indented by depth.</summary>
+    /// <summary>The active texts, buttons, toggles, sliders, enabled images and shown 3D objects outside a disabled Canvas, one a line, indented by depth.</summary>
     public static string Show()
     {
         var sb = new StringBuilder("-- scene " + Host.activeScene + " --\n");
         void Walk(Transform t, int depth)
         {
-            if (!t.gameObject.activeSelf) return;
+            if (!t.gameObject.activeSelf || t.GetComponent<Canvas>() is Canvas cv && !cv.enabled) return;
             string pad = new string(' ', depth * 2), line = null;
             var g = t.gameObject;
             if (g.GetComponent<EasyTween>() != null) line = "<" + g.name + ">";
@@ -232,8 +235,8 @@ public static class Player
             if (g.GetComponent<Renderer>() is Renderer rd && rd.enabled || g.GetComponent<Collider>() is Collider cl && cl.enabled)
                 line = g.name + " at " + t.position + " scale " + t.localScale + " rotation " + t.eulerAngles;
             if (g.GetComponent<RTLTextMeshPro>() is RTLTextMeshPro r && r.text != "") line = (line == null ? "" : line + " ") + g.name + ": " + r.text;
-            if (g.GetComponent<Image>() is Image im && im.fillAmount < 1) line = g.name + ": " + Mathf.RoundToInt(im.fillAmount * 100) + "%";
-            if (g.GetComponent<RawImage>() is RawImage ri && ri.texture != null) line = (line ?? g.name) + " (image " + ri.texture.width + "x" + ri.texture.height + ")";
+            if (g.GetComponent<Image>() is Image im && im.enabled && im.fillAmount < 1) line = g.name + ": " + Mathf.RoundToInt(im.fillAmount * 100) + "%";
+            if (g.GetComponent<RawImage>() is RawImage ri && ri.enabled && ri.texture != null) line = (line ?? g.name) + " (image " + ri.texture.width + "x" + ri.texture.height + ")";
             if (g.GetComponent<TrackableBehaviour>() is TrackableBehaviour tb) line = "page " + tb.TrackableName + ": " + tb.CurrentStatus;
             if (g.GetComponent<PlayableDirector>() is PlayableDirector pd) line = g.name + ": timeline played " + pd.playCount + "x";
             if (line != null) sb.Append(pad).Append(line).Append('\n');

@@ -302,7 +302,7 @@ public static class Scenes
         init.towSide = true;
         init.TexSize = new Vector2(200, 280);
         var buttons = Prefab("PageButtons");
-        buttons.AddComponent<Canvas>();
+        buttons.AddComponent<Canvas>().enabled = false;
         buttons.AddComponent<CanvasScaler>();
         var b = buttons.AddComponent<BtnsPaint2D>();
         b.background = Add<RawImage>("Background", buttons.transform);
