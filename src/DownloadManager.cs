@@ -96,7 +96,10 @@ public class DownloadManager : MonoBehaviour
         if (downloadQueue.Count > 0)
         {
             int getFirstItem = downloadQueue[0];
-            LoadBooks.BookInfo nextBook =  FindObjectOfType<LoadBooks>().books.Find(info => info.id == getFirstItem);
+            // The catalogue can hold an older entry with the same id from the cached list; the one
+            // the user queued is marked downloading.
+            LoadBooks.BookInfo nextBook =  FindObjectOfType<LoadBooks>().books.Find(info => info.id == getFirstItem && info.downloading)
+                ?? FindObjectOfType<LoadBooks>().books.Find(info => info.id == getFirstItem);
             StartCoroutine(DownloadBook(nextBook));
         }
         else if (dlPnl.GetComponent<EasyTween>().IsObjectOpened())
@@ -211,6 +214,7 @@ public class DownloadManager : MonoBehaviour
             if (!Directory.Exists(directory)) Directory.CreateDirectory(directory);
 
             File.WriteAllBytes(localZip, _webRequest.bytes);
+            _webRequest.Dispose();
            
             
             bookInfo.downloading = false;
@@ -223,8 +227,9 @@ public class DownloadManager : MonoBehaviour
         }
         
         // Reached after both success and error. It frees the slot and removes the id, then after
-        // one second destroys the bar and starts the next queued book.
-        downloading = false;
+        // one second destroys the bar and starts the next queued book. After an error the slot is
+        // left alone when CancelDownload has already handed it to the next book.
+        if (currentDlBook == book) downloading = false;
         progressDl = 0;
         downloadQueue.Remove(book);
         if(newBarPnl!=null)actionBtn.state.SetActive(true);
@@ -255,9 +260,10 @@ public class DownloadManager : MonoBehaviour
         if (bookInfo.id == currentDlBook)
         {
             downloading = false;
+            WWW cancelled = _webRequest;
             new Thread(() => {
                 Debug.Log("WWW dispose started in background thread.");
-                _webRequest.Dispose();
+                cancelled.Dispose();
             }).Start();
             
             
@@ -280,6 +286,7 @@ public class DownloadManager : MonoBehaviour
         {
             print(uwr.downloadHandler.text);
         }
+        uwr.Dispose();
     }
     
     /// <summary>

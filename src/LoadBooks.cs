@@ -637,6 +637,7 @@ public class LoadBooks : MonoBehaviour
             }
         }
         
+        if (selectBook != book) yield break; // if select other book
         loadingPnl.SetActive(false);
         // Keeps the fetched previews on the book entry for later openings.
         book.images = selectBook.images;
@@ -753,7 +754,7 @@ public class LoadBooks : MonoBehaviour
 
         downloadedBookBtns.SetActive(false);
         downloadBookBtns.SetActive(true);
-        books.Find(info => info.id == selectBook.id).downloaded = false;
+        selectBook.downloaded = false;
     }
 
     private bool CheckDownloadedData(string book)

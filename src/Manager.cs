@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using RTLTMPro;
 using TMPro;
 using UnityEngine;
@@ -108,6 +110,7 @@ public class Manager : MonoBehaviour
         if (uwr.isHttpError || uwr.isNetworkError)
         {
             print(uwr.error);
+            uwr.Dispose();
         }
         else
         {
@@ -115,6 +118,7 @@ public class Manager : MonoBehaviour
             // Overwrites the serialized settings in place; fields absent from the JSON keep their
             // Inspector values.
             JsonUtility.FromJsonOverwrite(uwr.downloadHandler.text, settings);
+            uwr.Dispose();
             BookDataPath = settings.dataPath;
 
             _loadBooks.booksTopPnlBtn.gameObject.SetActive(settings.topPnl);
@@ -125,9 +129,9 @@ public class Manager : MonoBehaviour
             _loadBooks.titleTopList.text = settings.topPnlTitle;
             StartCoroutine(_loadBooks.GetBookTopDlFromWeb());
 
-            // Application.version must parse as a float; a version such as "1.2.3" throws a
-            // FormatException here.
-            if (!(float.Parse(Application.version) < settings.version)) yield break;
+            // Only the first two parts of Application.version are compared, read with a point as
+            // the decimal mark whatever the device's culture: "1.2.3" counts as 1.2.
+            if (!(float.Parse(string.Join(".", Application.version.Split('.').Take(2)), CultureInfo.InvariantCulture) < settings.version)) yield break;
 
             yield return new WaitForSeconds(2);
 
@@ -154,6 +158,8 @@ public class Manager : MonoBehaviour
         AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
         string packgeName = "com.Magic.Art.misarix";
         AndroidJavaObject launchIntent = currentActivity.Call<AndroidJavaObject>("getPackageManager").Call<AndroidJavaObject>("getLaunchIntentForPackage", packgeName);
+        // No launch intent means the app is not installed, so there is nothing to start.
+        if (launchIntent == null) return;
         currentActivity.Call("startActivity", launchIntent);
         if (quit)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -11,6 +12,9 @@ public class MenuTests : App
     static string[] Catalogue() => GameObject.FindGameObjectsWithTag("BookList").SelectMany(b => b.transform.Cast<Transform>()).Select(t => t.name).ToArray();
     string SiteFile(string path) => Path.Combine(SiteRoot, path);
     string Books(string path) => Path.Combine(Data, "books", path);
+
+    /// <summary>The cached list differs from the site's, so the next start holds each book twice.</summary>
+    void StaleCachedList() => File.WriteAllText(Books("List.dat"), File.ReadAllText(Books("List.dat")).Replace("\n]}", "]}"));
 
     [Fact]
     public void SettingsSetTheDataPathTopListAndPreviews()
@@ -27,9 +31,15 @@ public class MenuTests : App
     [Fact]
     public void UpdatePanelOpensOnlyForANewerVersion()
     {
-        Application.version = "0.9";
-        Menu();
-        Player.Wait(2);
+        Application.version = "0.9.1";
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Menu();
+            Player.Wait(2);
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
         Assert.Equal("نسخه جدید 1", Text("NewVersion"));
         Player.Click("Update");
         Assert.Equal("https://store.example/product-category/app/", Application.openedUrls.Last());
@@ -207,12 +217,16 @@ public class MenuTests : App
     [Fact]
     public void SecondDownloadWaitsInTheQueueOnAShadedBar()
     {
+        Menu();
+        StaleCachedList();
         QueueBooksOneAndSix();
         Assert.Equal(new[] { 1, 6 }, Object.FindObjectOfType<DownloadManager>().downloadQueue);
         Assert.Equal("به صف دانلود اضافه شد", Text("DownloadState"));
         Assert.Equal(0.9f, Find("Bars/6").GetComponent<Image>().color.r);
         Player.Until(() => File.Exists(Path.Combine(Data, "data", "6", "data")));
         Assert.True(File.Exists(Path.Combine(Data, "data", "1", "data")));
+        Player.Wait(1);
+        Assert.True(Shown("Open"));
     }
 
     [Fact]
@@ -233,12 +247,17 @@ public class MenuTests : App
     {
         Menu();
         Click("3");
+        Player.Click("Download");
+        Click("1");
         Click("Download");
         Player.Until(() => Shown("ErrorPanel"));
+        Assert.True(Object.FindObjectOfType<DownloadManager>().downloading);
+        Click("3");
         Assert.Equal("404 Not Found", Text("ErrorText"));
         Assert.Equal("خطا در اتصال به اینترنت", Text("ErrorTitle"));
         Assert.Equal("خطا در اتصال به اینترنت", AndroidNativeFunctions.toasts.Single());
         Assert.True(Shown("Download"));
+        Assert.True(Player.Until(() => File.Exists(Path.Combine(Data, "data", "1", "data"))));
     }
 
     [Fact]
@@ -246,9 +265,14 @@ public class MenuTests : App
     {
         Menu();
         Download(1);
+        StaleCachedList();
+        Menu();
+        Click("1");
         Click("Delete");
         Assert.Empty(Directory.GetFiles(Path.Combine(Data, "data", "1")));
         Assert.True(Shown("Download"));
+        Click("1");
+        Assert.False(Shown("Open"));
     }
 
     [Fact]
@@ -283,11 +307,11 @@ public class MenuTests : App
     }
 
     [Fact]
-    public void SorryPanelShowsOnFirstRunAndTheCompanionAppFailsWhenNotInstalled()
+    public void SorryPanelShowsOnFirstRunAndOpenAppStartsNothingWithoutTheCompanionApp()
     {
         Menu();
         Player.Click("OpenApp");
-        Assert.Contains(Host.errors, e => e.Contains("NullPointerException"));
+        Assert.Empty(Host.errors);
         Assert.False(Application.quitRequested);
         Player.Click("CloseSorry");
         Assert.False(Shown("SorryPanel"));

@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient http = new HttpClient();
         static int pending;
@@ -39,6 +39,9 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Post(string uri, WWWForm form) => new UnityWebRequest(uri, "POST") { body = form.data };
         public static UnityWebRequest Post(string uri, string postData) => new UnityWebRequest(uri, "POST") { body = Encoding.UTF8.GetBytes(postData) };
         internal static UnityWebRequest Texture(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerTexture() };
+
+        /// <summary>Nothing is held open here: the response is closed when it has been read.</summary>
+        public void Dispose() { }
 
         public string GetResponseHeader(string name) => headers.TryGetValue(name, out var v) ? v : null;
 
