@@ -101,7 +101,8 @@ public class BtnsPaint2D : MonoBehaviour
 
     public void Player(bool play)
     {
-
+        // A clip missing from the bundle leaves nothing to play.
+        if (_clip == null) return;
         _manageAr.UIBtn(2, true);
         _manageAr.paintUi.SetActive(false);
         _playSound = play;

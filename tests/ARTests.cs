@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using unitycoder_MobilePaint;
 using UnityEngine;
@@ -189,7 +191,7 @@ public class ARTests : App
     [Fact]
     public void PageButtonsPlayStoriesClipsAndPaintOnAMirroredEvenPage()
     {
-        Open(6);
+        Open(6, book => { using (var bundle = ZipFile.Open(Path.Combine(book, "data"), ZipArchiveMode.Update)) bundle.GetEntry("Assets/Book6/e-2.wav").Delete(); });
         Track("Paint2D-2");
         Player.Frame();
         Assert.Equal(120, ((RectTransform)Find("Paint2D-2/k-1").transform).anchoredPosition.x);
@@ -199,6 +201,9 @@ public class ARTests : App
         Assert.Equal("f-2", AR.arPlayer.clip.name);
         Assert.True(AR.arPlayer.isPlaying);
         Click("Paint2D-2/k-1");
+        Assert.Equal("k-1-2", AR.arPlayer.clip.name);
+        Click("Paint2D-2/English");
+        Assert.Empty(Host.errors);
         Assert.Equal("k-1-2", AR.arPlayer.clip.name);
         var buttons = Find("Paint2D-2/PageButtons(Clone)").GetComponent<BtnsPaint2D>();
         Click("LockToggle");

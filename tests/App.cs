@@ -54,11 +54,12 @@ public abstract class App : IDisposable
         Player.Settle();
     }
 
-    /// <summary>Downloads the book, opens it and waits until its pages are on the tracker.</summary>
-    protected void Open(int id)
+    /// <summary>Downloads the book, runs the given step on its files, opens it and waits until its pages are on the tracker.</summary>
+    protected void Open(int id, Action<string> downloaded = null)
     {
         Menu();
         Download(id);
+        downloaded?.Invoke(Path.Combine(Data, "data", id.ToString()));
         Click("Open");
         Player.Until(() => Object.FindObjectsOfType<Vuforia.TrackableBehaviour>().Length > 0);
         Player.Settle();
