@@ -16,7 +16,7 @@ public class Ball_Rolling : MonoBehaviour
         dir.x = Input.acceleration.x;
         dir.z = Input.acceleration.y;
         if (dir.sqrMagnitude > 1)
-            dir *= Time.deltaTime;
+            dir = dir.normalized;
         print(dir * speed);
         // EulerAngles takes radians, not degrees.
         transform.rotation = Quaternion.EulerAngles(-dir * speed);

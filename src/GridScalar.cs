@@ -41,7 +41,7 @@ public class GridScalar : MonoBehaviour {
         }
       
         var rectT = transform.parent.GetComponent<RectTransform>().rect;
-        var rectWidth = rectT.xMin + rectT.xMax;
+        var rectWidth = rectT.width;
     
 
         spacing = GetComponent<GridLayoutGroup>().spacing.x +15;

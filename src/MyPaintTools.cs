@@ -86,6 +86,8 @@ public class MyPaintTools : MonoBehaviour
     IEnumerator sshot(GameObject obj)
     {
         selectObj.GetComponent<Image>().enabled = false;
+        // The previous tap's texture is released before a new one is made.
+        if (tex != null) Destroy(tex);
         tex = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         yield return new WaitForEndOfFrame();
         tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);

@@ -40,6 +40,23 @@ public class PartsTests : IDisposable
     }
 
     [Fact]
+    public void GridScalarSizesCellsFromTheParentWidthWhateverItsPivot()
+    {
+        GridLayoutGroup grid = null;
+        Scene(() =>
+        {
+            var parent = new GameObject("List", typeof(RectTransform));
+            ((RectTransform)parent.transform).sizeDelta = new Vector2(700, 400);
+            var block = new GameObject("Block", typeof(RectTransform));
+            block.transform.SetParent(parent.transform);
+            grid = block.AddComponent<GridLayoutGroup>();
+            grid.spacing = new Vector2(10, 10);
+            block.AddComponent<GridScalar>();
+        });
+        Assert.Equal(new Vector2(75, 125), grid.cellSize);
+    }
+
+    [Fact]
     public void PoolHandsOutInactiveObjectsAndRefillsADestroyedSlot()
     {
         Pool pool = null;
