@@ -108,7 +108,7 @@ public class BtnsPaint2D : MonoBehaviour
         _playSound = play;
         // Rewind only when switching to a different clip, so replaying the same clip resumes where
         // it stopped.
-        if ((_clip != null) && (_sound.clip != _clip.clip))
+        if (_sound.clip != _clip.clip)
         {
             _sound.time = 0;
         }

@@ -98,8 +98,9 @@ public class DownloadManager : MonoBehaviour
             int getFirstItem = downloadQueue[0];
             // The catalogue can hold an older entry with the same id from the cached list; the one
             // the user queued is marked downloading.
-            LoadBooks.BookInfo nextBook =  FindObjectOfType<LoadBooks>().books.Find(info => info.id == getFirstItem && info.downloading)
-                ?? FindObjectOfType<LoadBooks>().books.Find(info => info.id == getFirstItem);
+            List<LoadBooks.BookInfo> books = FindObjectOfType<LoadBooks>().books;
+            LoadBooks.BookInfo nextBook =  books.Find(info => info.id == getFirstItem && info.downloading)
+                ?? books.Find(info => info.id == getFirstItem);
             StartCoroutine(DownloadBook(nextBook));
         }
         else if (dlPnl.GetComponent<EasyTween>().IsObjectOpened())

@@ -639,8 +639,6 @@ public class LoadBooks : MonoBehaviour
         
         if (selectBook != book) yield break; // if select other book
         loadingPnl.SetActive(false);
-        // Keeps the fetched previews on the book entry for later openings.
-        book.images = selectBook.images;
     }
 
     private void ShowLargImage(Texture2D image)
