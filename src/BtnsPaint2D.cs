@@ -91,12 +91,12 @@ public class BtnsPaint2D : MonoBehaviour
 
     void RightSideUi()
     {
-        Vector2 incorPos1 = BtnsAr[1].GetComponent<RectTransform>().anchoredPosition;
+        Vector2 btnPos1 = BtnsAr[1].GetComponent<RectTransform>().anchoredPosition;
         // Mirror horizontally by negating x and keeping y.
-        BtnsAr[1].GetComponent<RectTransform>().anchoredPosition = new Vector2(-incorPos1.x, incorPos1.y);
+        BtnsAr[1].GetComponent<RectTransform>().anchoredPosition = new Vector2(-btnPos1.x, btnPos1.y);
 
-        Vector2 incorPos2 = BtnsAr[2].GetComponent<RectTransform>().anchoredPosition;
-        BtnsAr[2].GetComponent<RectTransform>().anchoredPosition = new Vector2(-incorPos2.x, incorPos2.y);
+        Vector2 btnPos2 = BtnsAr[2].GetComponent<RectTransform>().anchoredPosition;
+        BtnsAr[2].GetComponent<RectTransform>().anchoredPosition = new Vector2(-btnPos2.x, btnPos2.y);
     }
 
     public void Player(bool play)

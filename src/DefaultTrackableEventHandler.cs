@@ -25,7 +25,7 @@ public class DefaultTrackableEventHandler : MonoBehaviour,
     public float zoom;
     public Vector2 TexSize;
     public Texture2D GetTexture;
-    string mdr;
+    string modelarName;
     public enum ModleAR { Paint2D, Paint3D , PaintUV, Audio , Simple, DrawLine };
     #endregion // PRIVATE_MEMBER_VARIABLES
 
@@ -64,7 +64,7 @@ public class DefaultTrackableEventHandler : MonoBehaviour,
         {
             Tools = Manage.Paint2D;
         }
-        mdr = modelar.ToString();
+        modelarName = modelar.ToString();
         mTrackableBehaviour = GetComponent<TrackableBehaviour>();
         if (mTrackableBehaviour)
         {
@@ -111,9 +111,9 @@ public class DefaultTrackableEventHandler : MonoBehaviour,
         if (assetBundleLoader.GetTextureByName(name) == null)
         {
             modelar = ModleAR.Audio;
-            // mdr has to be refreshed together with modelar, because ShowAr receives mdr, not
-            // modelar.
-            mdr = modelar.ToString();
+            // modelarName has to be refreshed together with modelar, because ShowAr receives
+            // modelarName, not modelar.
+            modelarName = modelar.ToString();
         }
         else
         {
@@ -181,14 +181,14 @@ public class DefaultTrackableEventHandler : MonoBehaviour,
                     SetTexture2D();
                 }
             }
-            Manage.ShowAr(this.gameObject, true,mdr, Sound, Music);
+            Manage.ShowAr(this.gameObject, true,modelarName, Sound, Music);
             OnTrackingFound();
         }
         else if (previousStatus == TrackableBehaviour.Status.TRACKED &&
                  newStatus == TrackableBehaviour.Status.NOT_FOUND)
         {
             Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " lost");
-            Manage.ShowAr(this.gameObject, false, mdr, Sound, Music);
+            Manage.ShowAr(this.gameObject, false, modelarName, Sound, Music);
             OnTrackingLost();
         }
         else

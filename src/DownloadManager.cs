@@ -95,12 +95,12 @@ public class DownloadManager : MonoBehaviour
     {
         if (downloadQueue.Count > 0)
         {
-            int getFirstItem = downloadQueue[0];
+            int firstId = downloadQueue[0];
             // The catalogue can hold an older entry with the same id from the cached list; the one
             // the user queued is marked downloading.
             List<LoadBooks.BookInfo> books = FindObjectOfType<LoadBooks>().books;
-            LoadBooks.BookInfo nextBook =  books.Find(info => info.id == getFirstItem && info.downloading)
-                ?? books.Find(info => info.id == getFirstItem);
+            LoadBooks.BookInfo nextBook =  books.Find(info => info.id == firstId && info.downloading)
+                ?? books.Find(info => info.id == firstId);
             StartCoroutine(DownloadBook(nextBook));
         }
         else if (dlPnl.GetComponent<EasyTween>().IsObjectOpened())

@@ -249,11 +249,11 @@ public class LoadBooks : MonoBehaviour
         // With an empty banner list Max throws, so nothing is built.
         for (int i = 0; i < c; i++)
         {
-            var t = Instantiate(bannerPnl, contentsList).transform;
-            t.SetSiblingIndex(2*c);
-            t.GetComponent<ScrollRectNested>().parentScrollRect = contentsList.GetComponentInParent<ScrollRect>();
-            bannerLists.Add(t);
-            t.gameObject.SetActive(_manager.settings.bannerPnl);
+            var strip = Instantiate(bannerPnl, contentsList).transform;
+            strip.SetSiblingIndex(2*c);
+            strip.GetComponent<ScrollRectNested>().parentScrollRect = contentsList.GetComponentInParent<ScrollRect>();
+            bannerLists.Add(strip);
+            strip.gameObject.SetActive(_manager.settings.bannerPnl);
         }
         foreach (var banner in banners)
         {
@@ -456,9 +456,9 @@ public class LoadBooks : MonoBehaviour
             bookPnl.GetComponent<EasyTween>().OpenObjectAnimation();
             _manager.openPnlAnim.Add(bookPnl.GetComponent<EasyTween>());
             bookTitleTxt.text = selectBook.title;
-            DownloadManager DlManger = FindObjectOfType<DownloadManager>();
-            DlManger.downloadBtn.gameObject.SetActive(!book.downloading&&!book.downloaded);
-            DlManger.downloadingPnl.SetActive(book.downloading);
+            DownloadManager dlManager = FindObjectOfType<DownloadManager>();
+            dlManager.downloadBtn.gameObject.SetActive(!book.downloading&&!book.downloaded);
+            dlManager.downloadingPnl.SetActive(book.downloading);
             downloadedBookBtns.SetActive(book.downloaded);
             StartCoroutine(GetInfoBook(book));
             if (book.icon != null)
@@ -644,12 +644,12 @@ public class LoadBooks : MonoBehaviour
     private void ShowLargImage(Texture2D image)
     {
         largImagePnl.SetActive(true);
-        Image o =largImagePnl.transform.GetChild(0).GetComponent<Image>();
+        Image largImage =largImagePnl.transform.GetChild(0).GetComponent<Image>();
         
         Rect rect = new Rect(0,0, image.width, image.height);
-        Sprite t = Sprite.Create(image,rect,new Vector2(0.5f,0.5f));
-        o.sprite = t;
-        o.color = Color.white;
+        Sprite sprite = Sprite.Create(image,rect,new Vector2(0.5f,0.5f));
+        largImage.sprite = sprite;
+        largImage.color = Color.white;
     }
 
     public void Search()

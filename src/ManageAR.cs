@@ -48,7 +48,7 @@ public class ManageAR : MonoBehaviour
         Music.loop = true;
         // Only the count of this array is used, to pick a random music clip; clips are loaded by
         // name as "1" up to that count.
-        _musicCount = Resources.LoadAll<AudioClip>("Sounds/Music/");
+        _musicClips = Resources.LoadAll<AudioClip>("Sounds/Music/");
     }
 
     void Update()
@@ -186,7 +186,7 @@ public class ManageAR : MonoBehaviour
             {
                 // Random.Range with ints excludes the upper bound, so with 3 clips it returns 1, 2
                 // or 3.
-                Music.clip = Resources.Load<AudioClip>("Sounds/Music/" + Random.Range(1, _musicCount.Length + 1));
+                Music.clip = Resources.Load<AudioClip>("Sounds/Music/" + Random.Range(1, _musicClips.Length + 1));
                 Music.Play();
             }
             if (modelAr == "Paint2D" && !Target.GetComponentInChildren<BtnsPaint2D>())
@@ -361,12 +361,12 @@ public class ManageAR : MonoBehaviour
         }
     }
 
-    public void RunCoroutine(bool var)
+    public void RunCoroutine(bool result)
     {
-        StartCoroutine("soundResult", var);
+        StartCoroutine("soundResult", result);
     }
 
-    private AudioClip[] _musicCount;
+    private AudioClip[] _musicClips;
 
     /// <summary>
     /// Shows the right-answer or wrong-answer panel for a mini-game's result, then hides it.

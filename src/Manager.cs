@@ -101,9 +101,9 @@ public class Manager : MonoBehaviour
     public IEnumerator GetSettings()
     {
         var url = LoadBooks.WebSite + "Settings.php";
-        var www = new WWWForm();
-        www.AddField("key", LoadBooks.SecretKey);
-        var uwr = UnityWebRequest.Post(url, www);
+        var form = new WWWForm();
+        form.AddField("key", LoadBooks.SecretKey);
+        var uwr = UnityWebRequest.Post(url, form);
 
         yield return uwr.SendWebRequest();
 
@@ -156,8 +156,8 @@ public class Manager : MonoBehaviour
     {
         AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-        string packgeName = "com.Magic.Art.misarix";
-        AndroidJavaObject launchIntent = currentActivity.Call<AndroidJavaObject>("getPackageManager").Call<AndroidJavaObject>("getLaunchIntentForPackage", packgeName);
+        string packageName = "com.Magic.Art.misarix";
+        AndroidJavaObject launchIntent = currentActivity.Call<AndroidJavaObject>("getPackageManager").Call<AndroidJavaObject>("getLaunchIntentForPackage", packageName);
         // No launch intent means the app is not installed, so there is nothing to start.
         if (launchIntent == null) return;
         currentActivity.Call("startActivity", launchIntent);

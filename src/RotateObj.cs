@@ -44,8 +44,8 @@ public class RotateObj : MonoBehaviour
                     }
                     if (!lockY && Mathf.Abs(Input.GetAxis("Mouse Y")) > 0.3f)
                     {
-                        float rotx = Input.GetAxis("Mouse Y") * speed * Mathf.Deg2Rad;
-                        transform.Rotate(Vector3.right, rotx, Space.World);
+                        float roty = Input.GetAxis("Mouse Y") * speed * Mathf.Deg2Rad;
+                        transform.Rotate(Vector3.right, roty, Space.World);
                         print("mov y");
                         lockX = true;
                     }
@@ -74,8 +74,8 @@ public class RotateObj : MonoBehaviour
                 }
                 if (!lockY && Mathf.Abs(Input.GetAxis("Mouse Y")) > 0.5f)
                 {
-                    float rotx = Input.GetAxis("Mouse Y") * speed * Mathf.Deg2Rad;
-                    transform.Rotate(Vector3.right, rotx, Space.World);
+                    float roty = Input.GetAxis("Mouse Y") * speed * Mathf.Deg2Rad;
+                    transform.Rotate(Vector3.right, roty, Space.World);
                     lockX = true;
                 }
             }

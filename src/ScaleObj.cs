@@ -62,10 +62,10 @@ public class ScaleObj : MonoBehaviour
                 float dist1 = (zoom0.position - zoom1.position).magnitude;
                 // Spreading the fingers enlarges the model: pinch distance growing by 100 px at 60
                 // fps adds about 0.12 to the scale.
-                float zoon = (dist - dist1) * -0.07f * Time.deltaTime;
+                float zoom = (dist - dist1) * -0.07f * Time.deltaTime;
 
                 Vector3 localScale = transform.localScale;
-                localScale = new Vector3(localScale.x + zoon, localScale.y + zoon, localScale.z + zoon);
+                localScale = new Vector3(localScale.x + zoom, localScale.y + zoom, localScale.z + zoom);
                 // Scale stays between half and four times the starting x scale; from 1 that is 0.5
                 // to 4.
                 localScale = new Vector3(Mathf.Clamp(localScale.x, _scale / 2, _scale * 4), Mathf.Clamp(localScale.y, _scale / 2, _scale * 4),

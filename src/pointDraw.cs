@@ -6,7 +6,7 @@ public class pointDraw : MonoBehaviour
 {
     public ManageAR _manage;
     public SpriteMask mask;
-    private Vector3 localTopRight;
+    private Vector3 localLeftEdge;
     // Start is called before the first frame update
     void Start()
     {
@@ -36,11 +36,11 @@ public class pointDraw : MonoBehaviour
             mask.gameObject.transform.rotation = Quaternion.identity; // first remove rotation
             var bounds = mask.gameObject.GetComponent<SpriteMask>().bounds;
             // Left edge of the mask bounds, offset by the mask's position.
-            localTopRight = new Vector3(-bounds.extents.x, bounds.center.y, 0) + mask.gameObject.transform.position; // then get your data
-            localTopRight = mask.gameObject.transform.InverseTransformPoint(localTopRight);
+            localLeftEdge = new Vector3(-bounds.extents.x, bounds.center.y, 0) + mask.gameObject.transform.position; // then get your data
+            localLeftEdge = mask.gameObject.transform.InverseTransformPoint(localLeftEdge);
             mask.gameObject.transform.rotation = rot; // then replace rotation
 
-            transform.position = mask.gameObject.transform.TransformPoint(localTopRight);
+            transform.position = mask.gameObject.transform.TransformPoint(localLeftEdge);
             // Moves this point one slot down, so the next tap opens the child after that one.
             transform.SetSiblingIndex(transform.GetSiblingIndex() + 1);
             // Reaching the last slot means the whole figure has been drawn.
