@@ -96,12 +96,11 @@ public class AssetBundleLoader: MonoBehaviour
 		{
 			foreach (var texture in textures)
 			{
-				var temp = new NamedTexture
+				allTextures.Add(new NamedTexture
 				{
 					name = texture.name,
 					texture = texture
-				};
-				allTextures.Add(temp);
+				});
 			}
 		}
 
@@ -109,12 +108,11 @@ public class AssetBundleLoader: MonoBehaviour
 		{
 			foreach (var audio in audios)
 			{
-				var temp = new NamedSounds
+				allAudioClips.Add(new NamedSounds
 				{
 					nameClip = audio.name,
 					clip = audio
-				};
-				allAudioClips.Add(temp);
+				});
 			}
 		}
 
@@ -222,7 +220,7 @@ public class AssetBundleLoader: MonoBehaviour
 						if (image[0] == "Paint2D")
 						{
 							var obj = parentAr.transform.Find("Paint2D");
-							trackable.transform.parent = obj.transform;
+							trackable.transform.parent = obj;
 							trackable.gameObject.AddComponent<DefaultTrackableEventHandler>().modelar =
 								DefaultTrackableEventHandler.ModleAR.Paint2D;
 							trackable.GetComponent<DefaultTrackableEventHandler>().Music = true;

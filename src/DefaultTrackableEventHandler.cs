@@ -163,7 +163,7 @@ public class DefaultTrackableEventHandler : MonoBehaviour,
                 float sizeR = TexSize.y / TexSize.x;
                 Vector3 scale = new Vector3(1, sizeR - 0.1f, 1);
                 Tools.transform.localScale = scale;
-                Tools.transform.SetParent(transform.GetChild(0).transform);
+                Tools.transform.SetParent(transform.GetChild(0));
                 Tools.transform.localPosition = Vector3.zero;
             
 

@@ -277,9 +277,8 @@ public class DownloadManager : MonoBehaviour
     
     private IEnumerator SetDownloadCount(string book)
     {
-        string secretkey = LoadBooks.SecretKey; 
         WWWForm form = new WWWForm();
-        form.AddField("key", secretkey);
+        form.AddField("key", LoadBooks.SecretKey);
         form.AddField("book", book);
         UnityWebRequest uwr = UnityWebRequest.Post(LoadBooks.WebSite + "download.php",form);
         yield return uwr.SendWebRequest();

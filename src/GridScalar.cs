@@ -40,8 +40,7 @@ public class GridScalar : MonoBehaviour {
             setCols = false;
         }
       
-        var rectT = transform.parent.GetComponent<RectTransform>().rect;
-        var rectWidth = rectT.width;
+        var rectWidth = transform.parent.GetComponent<RectTransform>().rect.width;
     
 
         spacing = GetComponent<GridLayoutGroup>().spacing.x +15;

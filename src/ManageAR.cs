@@ -54,7 +54,7 @@ public class ManageAR : MonoBehaviour
     void Update()
     {
         UIBtn(3, Target != null);
-        Ui[3].gameObject.GetComponent<Toggle>().interactable = lockAr;
+        Ui[3].GetComponent<Toggle>().interactable = lockAr;
         if (arPlayer != null)
         {
             if (arPlayer.clip != null)

@@ -26,7 +26,7 @@ public class Pool : MonoBehaviour
         {
             // A destroyed object compares as false. Its slot gets a fresh copy, which is returned
             // active.
-            if (ObjectPool[i] != false)
+            if (ObjectPool[i])
             {
                 if (!ObjectPool[i].activeSelf)
                 {

@@ -21,8 +21,7 @@ public class ScaleObj : MonoBehaviour
     private void GetSize()
     {
         _initPos = transform.position;
-        var localScale = transform.localScale;
-        _scale = localScale.x;
+        _scale = transform.localScale.x;
     }
 
     void Update()

@@ -111,8 +111,7 @@ public class SplashManager : MonoBehaviour
     /// </summary>
     bool CheckApp()
     {
-        var platform = Application.platform;
-        if (platform == RuntimePlatform.Android)
+        if (Application.platform == RuntimePlatform.Android)
         {
             var unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             var currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");

@@ -34,7 +34,7 @@ public class pointDraw : MonoBehaviour
             // space, so after the rotation is restored the point can follow the mask.
             var rot = mask.gameObject.transform.rotation;
             mask.gameObject.transform.rotation = Quaternion.identity; // first remove rotation
-            var bounds = mask.gameObject.GetComponent<SpriteMask>().bounds;
+            var bounds = mask.bounds;
             // Left edge of the mask bounds, offset by the mask's position.
             localLeftEdge = new Vector3(-bounds.extents.x, bounds.center.y, 0) + mask.gameObject.transform.position; // then get your data
             localLeftEdge = mask.gameObject.transform.InverseTransformPoint(localLeftEdge);
