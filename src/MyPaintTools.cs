@@ -43,16 +43,16 @@ public class MyPaintTools : MonoBehaviour
     public void SelectTools(int tool)
     {
         Tools = (ToolsSelect)tool;
-        switch (tool)
+        switch (Tools)
         {
-            case 0:
+            case ToolsSelect.brush:
                 paint2D.SetDrawModeBrush();
                 break;
             
-            case 1:
+            case ToolsSelect.erase:
                 paint2D.SetDrawModeEraser();
                 break;
-            case 2:
+            case ToolsSelect.fill:
                 paint2D.SetDrawModeFill();
                 break;
         }
