@@ -144,10 +144,10 @@ public class LoadBooks : MonoBehaviour
         // reload panel.
         if (Input.GetKey(KeyCode.Mouse0) && scrollList.content.anchoredPosition.y < 0)
         {
-            float x = Mathf.Abs(scrollList.content.anchoredPosition.y);
+            float pull = Mathf.Abs(scrollList.content.anchoredPosition.y);
             _dragList = true;
             _dragToReload = true;
-            _reloadSize.sizeDelta = new Vector2(_reloadSize.sizeDelta.x, x);
+            _reloadSize.sizeDelta = new Vector2(_reloadSize.sizeDelta.x, pull);
 
             // Pull distance clamped to 0..100 drives the spinner: 50 units gives alpha 0.5 and
             // -180 degrees, 100 units a full turn.
@@ -183,10 +183,10 @@ public class LoadBooks : MonoBehaviour
         // content reaches its top.
         if (_reloadSize.sizeDelta.y > 0)
         {
-            float x = Mathf.Abs(scrollList.content.anchoredPosition.y);
+            float pull = Mathf.Abs(scrollList.content.anchoredPosition.y);
             if (scrollList.content.anchoredPosition.y < 0)
             {
-                _reloadSize.sizeDelta = new Vector2(_reloadSize.sizeDelta.x, Mathf.Round(x));
+                _reloadSize.sizeDelta = new Vector2(_reloadSize.sizeDelta.x, Mathf.Round(pull));
             }
             else
             {
