@@ -80,7 +80,9 @@ public static class Player
     }
 
     /// <summary>A disabled Canvas is neither drawn nor touched, nor is anything under it.</summary>
-    static bool UnderHiddenCanvas(Transform t) => t != null && (t.GetComponent<Canvas>() is Canvas c && !c.enabled || UnderHiddenCanvas(t.parent));
+    static bool HiddenCanvas(Transform t) => t.GetComponent<Canvas>() is Canvas c && !c.enabled;
+
+    static bool UnderHiddenCanvas(Transform t) => t != null && (HiddenCanvas(t) || UnderHiddenCanvas(t.parent));
 
     static GameObject Get(string name) => Find(name) ?? throw new ArgumentException("nothing named " + name + " on screen");
 
@@ -224,7 +226,7 @@ public static class Player
         var sb = new StringBuilder("-- scene " + Host.activeScene + " --\n");
         void Walk(Transform t, int depth)
         {
-            if (!t.gameObject.activeSelf || t.GetComponent<Canvas>() is Canvas cv && !cv.enabled) return;
+            if (!t.gameObject.activeSelf || HiddenCanvas(t)) return;
             string pad = new string(' ', depth * 2), line = null;
             var g = t.gameObject;
             if (g.GetComponent<EasyTween>() != null) line = "<" + g.name + ">";
