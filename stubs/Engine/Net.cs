@@ -14,7 +14,7 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        static readonly HttpClient http = new HttpClient();
+        static readonly HttpClient http = new HttpClient { DefaultRequestHeaders = { ConnectionClose = true } };
         static int pending;
         /// <summary>Requests sent and not yet done, for the host to wait on.</summary>
         public static int Pending => pending;
@@ -128,7 +128,7 @@ namespace UnityEngine
     /// <summary>The old download API: a GET streamed in the background, with progress.</summary>
     public class WWW : IDisposable
     {
-        static readonly HttpClient http = new HttpClient();
+        static readonly HttpClient http = new HttpClient { DefaultRequestHeaders = { ConnectionClose = true } };
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         long received, total;
         volatile bool done;
